@@ -1,0 +1,56 @@
+using UnityEngine;
+
+[RequireComponent(typeof(AudioSource))]
+public class BackgroundMusic : MonoBehaviour
+{
+    public static BackgroundMusic Instance;
+    private AudioSource audioSources;
+
+    /// <summary>
+    /// The newest instance becomes Instance and survives scene loads, so music carries across
+    /// scenes.
+    /// </summary>
+    void Awake()
+    {
+        Instance = this;
+        audioSources = GetComponent<AudioSource>();
+        DontDestroyOnLoad(gameObject);
+    }
+
+    //背景音乐开关
+    public void AudioManager_OnMusicStatusChangedEvent(bool status)
+    {
+        if (status)
+        {
+            audioSources.Play();
+        }
+        else
+        {
+            audioSources.Stop();
+        }
+    }
+
+    public void PlayBackgroundMusic(string clip)
+    {
+        if (HNSingleton<PersonalInfo>.Instance.MusicIsOn)
+        {
+            // Matched by clip name, so asking for the playing track does not restart it, provided
+            // the asset name equals the argument.
+            if (audioSources.clip == null || clip != audioSources.clip.name)
+            {
+                audioSources.clip = HNSingleton<ResourceLoader>.Instance.LoadAudioClip("Audio/" + clip);
+                audioSources.Play();             
+            }
+        }
+        else
+        {
+            audioSources.Stop();
+        }
+    }
+
+    public void SetAudioSound(float sound)
+    {
+        if(audioSources!=null)
+        audioSources.volume = sound;
+    }
+}

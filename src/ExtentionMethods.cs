@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public static class ExtentionMethods
+{
+    /// <summary>
+    /// Returns false when the object has no WindowTransition, meaning no transition ran.
+    /// </summary>
+    public static bool OnWindowLoad(this GameObject target)
+    {
+        var windowTransition = target.GetComponent<WindowTransition>();
+        if (windowTransition != null)
+        {
+            windowTransition.OnWindowAdded();
+            return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Same contract as OnWindowLoad, for removal.
+    /// </summary>
+    public static bool OnWindowRemove(this GameObject target)
+    {
+        var windowTransition = target.GetComponent<WindowTransition>();
+        if (windowTransition != null)
+        {
+            windowTransition.OnWindowRemove();
+            return true;
+        }
+
+        return false;
+    }
+
+    public static int TryParseInt(this string text, int defaultValue)
+    {
+        int.TryParse(text, out defaultValue);
+        return defaultValue;
+    }
+}

@@ -415,6 +415,7 @@ public class ClientNET : MonoBehaviour
             }
             if (status.ToLower() == "true")
             {
+                backData.result = true;
                 if (requestConfigCallBack != null)
                 {
                     requestConfigCallBack(backData);
@@ -2798,7 +2799,7 @@ public class ClientNET : MonoBehaviour
         }
     }
 
-    public void ReportADData(string adType, int itype, string ad_price, string ad_currency, string note, RequestDataCallback requestConfigCallBack)
+    public void ReportADData(string adType, int itype, string ad_price, string ad_currency, string note, RequestDataCallback requestConfigCallBack = null)
     {
         StartCoroutine(CallReportADData(
             adType, itype, ad_price, ad_currency, note

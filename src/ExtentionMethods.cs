@@ -1,3 +1,4 @@
+using LitJson;
 using UnityEngine;
 
 public static class ExtentionMethods
@@ -34,7 +35,12 @@ public static class ExtentionMethods
 
     public static int TryParseInt(this string text, int defaultValue)
     {
-        int.TryParse(text, out defaultValue);
-        return defaultValue;
+        return int.TryParse(text, out int value) ? value : defaultValue;
+    }
+
+    // LitJson 0.19.0 names this ContainsKey; PersonalInfo asks Contains.
+    public static bool Contains(this JsonData data, string key)
+    {
+        return data.IsObject && data.ContainsKey(key);
     }
 }

@@ -23,6 +23,7 @@ public class OnlinePanel : MonoBehaviour
                 // The component is added at runtime rather than found on the prefab, so Awake runs
                 // here, before the instance field is assigned.
                 instance = go.AddComponent<OnlinePanel>();
+                go.AddComponent<SignPanel>();
                 go.gameObject.SetActive(false);
             }
             return instance;

@@ -454,6 +454,14 @@ public class PersonalInfo : HNSingleton<PersonalInfo>
             taskData.DailyNewPlayerDayTaskSaves = new List<List<DailyNewPlayerDayTaskSave>>();
             taskData.PlayerLoginDayCount = 1;
         }
+        data = "";
+        GetJsonString(json, GameModular.Rank.ToString(), ref data);
+        // RankingPanel also saves the plain text "True" under Rank before its own data.
+        if (data.StartsWith("{")) {
+            rankDatas = JsonConvert.DeserializeObject<RankData>(data);
+        } else {
+            rankDatas = new RankData();
+        }
         // A missing LoginTime key sets LastOfflineTime to 0.
         GetJsonInt(json, GameModular.LoginTime.ToString(), ref HNSingleton<PersonalInfo>.Instance.LastOfflineTime);
     }

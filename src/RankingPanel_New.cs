@@ -608,7 +608,7 @@ public class RankingPanel_New : MonoBehaviour
                 {
                     if (!PoolBar.transform.parent.gameObject.activeSelf)
                     {
-                        PoolBar.transform.parent.gameObject.SetActive(false);
+                        PoolBar.transform.parent.gameObject.SetActive(true);
                     }
                     PoolBar.fillAmount = (float)curMoney / money;
                 }
@@ -689,7 +689,7 @@ public class RankingPanel_New : MonoBehaviour
                 {
                     if (!PoolBar.transform.parent.gameObject.activeSelf)
                     {
-                        PoolBar.transform.parent.gameObject.SetActive(false);
+                        PoolBar.transform.parent.gameObject.SetActive(true);
                     }
                     PoolBar.fillAmount = (float)curMoney / money;
                 }

@@ -86,7 +86,7 @@ public class ReceiveRedEnvelopePanel : MonoBehaviour
         }
     }
 
-    public void SetInfo(string titleStr, int redEnvelopeNum, int doubleRedEnvelopeNum, System.Action redEnvelopeCallback)
+    public void SetInfo(string titleStr, int redEnvelopeNum, int doubleRedEnvelopeNum, System.Action redEnvelopeCallback = null)
     {
         UIToolsTip.Instance.ShowIntersitialAndNative(PanelType.MainOnlinePack);
         this.transform.SetAsLastSibling();

@@ -347,7 +347,7 @@ public class SignPanel : MonoBehaviour
         //请求结果
         if (requestCallBackData.result == true)
         {
-            RequestExpressRewardAdDataBin arewardAdDataBin = HNSingleton<PersonalInfo>.Instance.ExpressRewardAdDatas;
+            ExpressRewardAdData arewardAdDataBin = HNSingleton<PersonalInfo>.Instance.ExpressRewardAdDatas;
             ADManager.Instance.ShowRewardVideo(CloseADCallBack, LoadEXErroCallBack);
         }
         else

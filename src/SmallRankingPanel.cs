@@ -9,7 +9,8 @@ public enum RankType
 {
 	RankDay,//日排行榜
 	RankWeek,//周排行榜
-	RankMonth//月排行榜
+	RankMonth,//月排行榜
+	RankTotal//总排行榜
 }
 public class SmallRankingPanel : MonoBehaviour
 {

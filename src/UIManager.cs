@@ -404,8 +404,7 @@ public class UIManager : MonoBehaviour
     private void InitTaskData()
     {
         // TaskTime 0 marks a player who has never logged in. Any other TaskTime that differs from
-        // today's day number adds one login day. This method only compares TaskTime and does not
-        // write it.
+        // today's day number adds one login day. Today is then recorded in TaskTime.
         if (HNSingleton<PersonalInfo>.Instance.taskData.TaskTime != 0 && HNSingleton<PersonalInfo>.Instance.taskData.TaskTime != TimeManager.GetNowTimeDayInt())
         {
             HNSingleton<PersonalInfo>.Instance.taskData.PlayerLoginDayCount++;
@@ -414,6 +413,7 @@ public class UIManager : MonoBehaviour
         {
             HNSingleton<PersonalInfo>.Instance.taskData.PlayerLoginDayCount = 1;
         }
+        HNSingleton<PersonalInfo>.Instance.taskData.TaskTime = TimeManager.GetNowTimeDayInt();
 
         List<List<DailyNewPlayerDayTask>> tempDailyNewPlayerDayTaskList = HNSingleton<PersonalInfo>.Instance.gameConfig.DailyNewPlayerDayTaskList;
         // The save structure is built only when empty and copies the shape of
@@ -548,31 +548,30 @@ public class UIManager : MonoBehaviour
                 switch (dailyNewPlayerDayTasks[j].RewardType)
                 {
                     case 1:
-                        // The comparison is strict, so the target must be passed, not just
-                        // reached. A target of 5 lights the dot at level 6 but not at level 5. The
-                        // same rule applies to the other three reward types.
-                        if (dailyNewPlayerDayTasks[j].TaskTarget < HNSingleton<PersonalInfo>.Instance.Level)
+                        // Reaching the target is enough, as in TaskPanel: a target of 5 lights the
+                        // dot at level 5. The same rule applies to the other three reward types.
+                        if (dailyNewPlayerDayTasks[j].TaskTarget <= HNSingleton<PersonalInfo>.Instance.Level)
                         {
                             TaskReddot.gameObject.SetActive(true);
                             return;
                         }
                         break;
                     case 2:
-                        if (dailyNewPlayerDayTasks[j].TaskTarget < HNSingleton<PersonalInfo>.Instance.ADCount)
+                        if (dailyNewPlayerDayTasks[j].TaskTarget <= HNSingleton<PersonalInfo>.Instance.ADCount)
                         {
                             TaskReddot.gameObject.SetActive(true);
                             return;
                         }
                         break;
                     case 3:
-                        if (dailyNewPlayerDayTasks[j].TaskTarget < UIToolsTip.GetString(ref HNSingleton<PersonalInfo>.Instance.LuckPrizeWheelCount))
+                        if (dailyNewPlayerDayTasks[j].TaskTarget <= UIToolsTip.GetString(ref HNSingleton<PersonalInfo>.Instance.LuckPrizeWheelCount))
                         {
                             TaskReddot.gameObject.SetActive(true);
                             return;
                         }
                         break;
                     case 4:
-                        if (dailyNewPlayerDayTasks[j].TaskTarget < HNSingleton<PersonalInfo>.Instance.RedBagCount)
+                        if (dailyNewPlayerDayTasks[j].TaskTarget <= HNSingleton<PersonalInfo>.Instance.RedBagCount)
                         {
                             TaskReddot.gameObject.SetActive(true);
                             return;
@@ -831,6 +830,7 @@ public class UIManager : MonoBehaviour
         // Placed first among its siblings so it draws behind the other UI under the same canvas.
         // The zero offsets stretch it to fill the parent.
         temp.transform.SetAsFirstSibling();
+        temp.AddComponent<GamePlay>();
     }
 
 

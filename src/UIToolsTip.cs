@@ -515,7 +515,7 @@ public class UIToolsTip : MonoBehaviour
     {
         switch (btn)
         {
-            case DialogButton.Ok:
+            case DialogButton.OK:
                 LanberelPlugins.Social.Authorize(Platform.WEIXIN, WXAuthCallback);
                 break;
             default:

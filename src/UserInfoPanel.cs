@@ -107,7 +107,7 @@ public class UserInfoPanel : MonoBehaviour
 
         #endregion
 
-        if (string.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.UserID))
+        if (string.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.Unionid))
         {
             ReceiveBtn.interactable = true;
             return;

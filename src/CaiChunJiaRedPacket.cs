@@ -1,0 +1,2 @@
+// Namespace named by `using DRASAZO.CaiChunJiaRedPacket;` in RealizationPanel and ReceiveRedEnvelopePanel; nothing of it is used.
+namespace DRASAZO.CaiChunJiaRedPacket { }

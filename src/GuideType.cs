@@ -1,0 +1,7 @@
+/// <summary>
+/// Shape of the highlight GuideController.Guide draws around its targets.
+/// </summary>
+public enum GuideType
+{
+    Rect
+}

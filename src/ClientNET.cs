@@ -1549,7 +1549,7 @@ public class ClientNET : MonoBehaviour
             if (status.ToLower() == "false")
             {
                 backData.result = false;
-                backData.msg = data["code"].ToString();
+                backData.msg = data["msg"].ToString();
                 requestDataCallback?.Invoke(backData);
 
                 yield break;
@@ -2019,7 +2019,7 @@ public class ClientNET : MonoBehaviour
             if (status.ToLower() == "false")
             {
                 backData.result = false;
-                backData.msg = data["code"].ToString();
+                backData.msg = data["msg"].ToString();
                 requestDataCallback?.Invoke(backData);
 
                 yield break;
@@ -2102,7 +2102,7 @@ public class ClientNET : MonoBehaviour
             if (status.ToLower() == "false")
             {
                 backData.result = false;
-                backData.msg = data["code"].ToString();
+                backData.msg = data["msg"].ToString();
                 if (requestDataCallback != null)
                 {
                     requestDataCallback(backData);

@@ -265,12 +265,13 @@ public class LoginPanel : MonoBehaviour
         GameObject canvas = GameStart.CreateCanvas("UICanvas");
         canvas.transform.SetParent(gameController.transform, false);
         gameController.AddComponent<GameController>();
-        gameController.AddComponent<HealthController>();
-        gameController.AddComponent<OnlineController>();
-        gameController.AddComponent<OnlineRedControl>();
         AddUI<UIManager>("UIManager", canvas.transform);
         AddUI<GreatAnim>("GreatAnim", canvas.transform);
         AddUI<RedBagMoveAnim>("RedBagMoveAnim", canvas.transform);
+        // After the menu: its OnEnable would otherwise hide the red-pack button before OnlineRedControl has read the config.
+        gameController.AddComponent<HealthController>();
+        gameController.AddComponent<OnlineController>();
+        gameController.AddComponent<OnlineRedControl>();
         Destroy(transform.parent.gameObject);
     }
 

@@ -12,7 +12,7 @@ public static class Harness
 {
     static WebApplication server;
     public static string Url;
-    static int runs;
+    public static GameState State => (GameState)server.Services.GetService(typeof(GameState));
 
     public static Player Start(string device = null, string dataDir = null, bool login = true)
     {
@@ -34,7 +34,6 @@ public static class Harness
             player.Tap("GuestBtn");
             player.Wait(3);
         }
-        runs++;
         return player;
     }
 }

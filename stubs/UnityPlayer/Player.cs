@@ -79,8 +79,9 @@ namespace UnityPlayer
             return true;
         }
 
-        // What a player sees: each active object that shows something, under the nearest shown ancestor,
-        // named by its path from there.
+        // What a player sees: each active object that shows something, indented under its shown parent.
+        // An object that shows nothing is left out, but heads what it holds when that is more than one
+        // thing; a lone thing shown below it carries the path down instead.
         public string Screen()
         {
             var sb = new StringBuilder();
@@ -88,19 +89,24 @@ namespace UnityPlayer
             return sb.ToString();
         }
 
+        static IEnumerable<GameObject> Children(GameObject go) =>
+            Enumerable.Range(0, go.transform.childCount).Select(i => go.transform.GetChild(i).gameObject).ToList();
+
+        static bool Visible(GameObject go) => go.activeInHierarchy && (Shows(go) != null || Children(go).Any(Visible));
+
         static void Show(GameObject go, string path, int depth, StringBuilder sb)
         {
             if (!go.activeInHierarchy) return;
             path += go.name;
             string what = Shows(go);
-            if (what != null)
+            var shown = Children(go).Where(Visible).ToList();
+            if (what == null && shown.Count <= 1)
             {
-                sb.Append(' ', depth * 2).Append(path).Append(what).Append('\n');
-                path = "";
-                depth++;
+                if (shown.Count == 1) Show(shown[0], path + "/", depth, sb);
+                return;
             }
-            else path += "/";
-            for (int i = 0; i < go.transform.childCount; i++) Show(go.transform.GetChild(i).gameObject, path, depth, sb);
+            sb.Append(' ', depth * 2).Append(path).Append(what).Append('\n');
+            foreach (var c in shown) Show(c, "", depth + 1, sb);
         }
 
         static string Shows(GameObject go)

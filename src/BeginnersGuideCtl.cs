@@ -91,6 +91,17 @@ public class BeginnersGuideCtl : MonoBehaviour
         GetComponent<GuideController>().Hide();
     }
 
+    /// <summary>
+    /// Closes every step still shown, if the guide was ever made.
+    /// </summary>
+    public static void End()
+    {
+        if (instance != null)
+        {
+            instance.CloseGuide(8);
+        }
+    }
+
     public void SetText(int step, string text)
     {
         guides[step].transform.Find("Bg/Text").GetComponent<Text>().text = text;

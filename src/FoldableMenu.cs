@@ -41,12 +41,12 @@ public class FoldableMenu : MonoBehaviour
     {
         Transform period = HNSingleton<ResourceLoader>.Instance.Load("UI/LastRankPeriod", Content).transform;
         period.localScale = Vector3.one;
-        GameObject list = period.Find("List").gameObject;
         period.Find("Title/CycleTxt").GetComponent<Text>().text = data.RankCycle;
-        period.Find("Title").GetComponent<Button>().onClick.AddListener(() => list.SetActive(!list.activeSelf));
         Button rewardBtn = period.Find("Title/RewardBtn").GetComponent<Button>();
         rewardBtn.gameObject.SetActive(data.Status == 1);
         rewardBtn.onClick.AddListener(() => OnClickRewardBtn(data, rewardBtn));
+        GameObject list = period.Find("List").gameObject;
+        period.Find("Title").GetComponent<Button>().onClick.AddListener(() => list.SetActive(!list.activeSelf));
 
         list.SetActive(true);
         if (data.RankList != null)

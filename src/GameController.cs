@@ -16,4 +16,16 @@ public class GameController : MonoBehaviour
             UICanvas = transform.Find("UICanvas").GetComponent<Canvas>();
         }
     }
+
+    /// <summary>
+    /// Going to the background saves the client data (its LastQuitTime, LastOfflineTime), so what
+    /// changed since the last save, such as a new day's wheel spins, is read back at the next start.
+    /// </summary>
+    private void OnApplicationPause(bool pause)
+    {
+        if (pause)
+        {
+            UIToolsTip.Instance.UpdateGameData();
+        }
+    }
 }

@@ -10,6 +10,10 @@ using UnityEngine.UI;
 /// </summary>
 public class GamePlay : MonoBehaviour
 {
+    /// <summary>
+    /// Kept after the round is destroyed, as Unity keeps it: a score reply landing after the
+    /// settlement closed still sets BestScore on it.
+    /// </summary>
     public static GamePlay Instance;
     public const int Size = 8;
 
@@ -58,14 +62,6 @@ public class GamePlay : MonoBehaviour
         Instance = this;
         Find();
         Begin();
-    }
-
-    protected virtual void OnDestroy()
-    {
-        if (Instance == this)
-        {
-            Instance = null;
-        }
     }
 
     private Button Btn(string path, UnityEngine.Events.UnityAction action)

@@ -109,6 +109,10 @@ public class GamePlay_Dark : GamePlay
 
     protected override void OnSelected()
     {
+        if (move >= Moves.Length)
+        {
+            return;
+        }
         BeginnersGuideCtl.Instance.SetText(3 + move, PlaceTexts[move]);
         Point();
     }
@@ -143,6 +147,14 @@ public class GamePlay_Dark : GamePlay
         Offered[1] = new BlockData(LastShape);
         Draw();
         CheckStuck();
+    }
+
+    /// <summary>
+    /// The guided round's end closes what is left of the guide (step 7 on the settlement panel).
+    /// </summary>
+    private void OnDestroy()
+    {
+        BeginnersGuideCtl.End();
     }
 
     /// <summary>

@@ -146,6 +146,8 @@ public class GetHealthPanel : MonoBehaviour
             int maxS = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(data => data.constant == "HealthCeiling").value1;
             // With 28 stamina, hp 5 and ceiling 30, the result is 30.
             HNSingleton<PersonalInfo>.Instance.CurHealth += hp;
+            // Counts the day's ad refills for UIManager.OnClickAddHealth.
+            HNSingleton<PersonalInfo>.Instance.HealthADCeiling++;
             if(HNSingleton<PersonalInfo>.Instance.CurHealth >= maxS)
             {
                 HNSingleton<PersonalInfo>.Instance.CurHealth = maxS;

@@ -265,7 +265,16 @@ public class LoginPanel : MonoBehaviour
         GameObject canvas = GameStart.CreateCanvas("UICanvas");
         canvas.transform.SetParent(gameController.transform, false);
         gameController.AddComponent<GameController>();
-        AddUI<UIManager>("UIManager", canvas.transform);
+        GameObject menu = new GameObject("UIManager");
+        menu.transform.SetParent(canvas.transform, false);
+        // The menu's red dots: the first child of their buttons.
+        foreach (string btn in new[] { "SigninBtn", "LucktWheelBtn", "TaskBtn", "CDPackBtn", "RankBtn", "SmallRankBtn" })
+        {
+            GameObject dot = new GameObject("Reddot");
+            dot.transform.SetParent(menu.transform.Find(btn), false);
+            dot.AddComponent<Image>();
+        }
+        menu.AddComponent<UIManager>();
         AddUI<GreatAnim>("GreatAnim", canvas.transform);
         AddUI<RedBagMoveAnim>("RedBagMoveAnim", canvas.transform);
         // After the menu: its OnEnable would otherwise hide the red-pack button before OnlineRedControl has read the config.

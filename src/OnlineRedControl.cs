@@ -85,9 +85,6 @@ public class OnlineRedControl : MonoBehaviour
                     UpdataUI();
                     CDPackTime = 0;
                     IsStart = false;
-                    // Raises the in-memory limit, so the RedPackCount check only hides the button
-                    // at a higher count until the next load reads the config again.
-                    CDpackCeiling++;
                     // Saves the remaining time as 0, so a reload the same day shows the envelope
                     // as claimable instead of restarting the countdown.
                     HNSingleton<PersonalInfo>.Instance.cDPackDatas.CDPackTime = CDPackTime;

@@ -65,6 +65,7 @@ public class RankingItem : MonoBehaviour
 
     private void Awake()
     {
+        Find();
     }
     /// <summary>
     /// 查找用户属性
@@ -181,12 +182,12 @@ public class RankingItem : MonoBehaviour
         }
         if (RankIndex>HNSingleton<PersonalInfo>.Instance.gameConfig.RankReward.Count)
         {
-            RewardTxt.transform.parent.parent.gameObject.SetActive(false);
+            RewardTxt.transform.parent.gameObject.SetActive(false);
             NameTxt.transform.localPosition = new Vector3(41, 0, 0);
         }
         else
         {
-            RewardTxt.transform.parent.parent.gameObject.SetActive(true);
+            RewardTxt.transform.parent.gameObject.SetActive(true);
             NameTxt.transform.localPosition = new Vector3(55.9f,33.4f,0);
             RewardTxt.text = HNSingleton<PersonalInfo>.Instance.gameConfig.RankReward[RankIndex - 1].ToString();
         }

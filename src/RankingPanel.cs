@@ -193,6 +193,7 @@ public class RankingPanel : MonoBehaviour
             rankingItems[i].Name = HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList[i].Name;
             rankingItems[i].UserId = HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList[i].UserId;
             rankingItems[i].Avatar = HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList[i].Avatar;
+            rankingItems[i].UpdateUI();
         }
     }
     /// <summary>
@@ -228,7 +229,8 @@ public class RankingPanel : MonoBehaviour
             RankImg.sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Ranking/Ranking_4");
             HeadImg.gameObject.SetActive(false);
         }
-        if (HeadIcon.sprite.name == "eluos3")
+        // A blank icon (no sprite yet) loads the avatar as the default "eluos3" does.
+        if (HeadIcon.sprite == null || HeadIcon.sprite.name == "eluos3")
         {
             StartCoroutine(UIToolsTip.Instance.GetImage(user.Avatar, HeadIcon));
         }

@@ -249,7 +249,7 @@ public class RealizationPanel : MonoBehaviour
         }
         if (GoldTxt != null)
         {
-            GoldTxt.text = string.Format("≈{0}元", HNSingleton<PersonalInfo>.Instance.RedBagCount * 0.0001);
+            GoldTxt.text = string.Format("≈{0}元", HNSingleton<PersonalInfo>.Instance.RedBagCount / 10000.0);
         }
     }
 

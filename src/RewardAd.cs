@@ -29,8 +29,8 @@ public static class RewardAd
             }
         }
    
-        // Skips if an ad is ready or a request is in flight; onRewardedVideoAdLoaded clears
-        // IsLoad.
+        // Skips if an ad is ready or a request is in flight; onRewardedVideoAdLoaded and
+        // onRewardedVideoAdLoadFail clear IsLoad.
         if (IsRead() || IsLoad) return;
 
         IsLoad = true;
@@ -89,6 +89,7 @@ internal class ATRewardVideoCallbackListener : ATRewardedVideoListener
     }
     public void onRewardedVideoAdLoadFail(string unitId, string code, string message)
     {
+        RewardAd.IsLoad = false;
         Loom.Instance().MainFunction(() =>
         {
             if (loadRewardErroEvent != null)

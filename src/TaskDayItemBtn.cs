@@ -64,5 +64,8 @@ public class TaskDayItemBtn :MonoBehaviour
         // _id is 0-based. Open(0) gives ID 1, labelled "第1天".
         ID = _id + 1;
         Find();
+        // The prefab's Select and Red start hidden; SetSelect and ShowRed show them.
+        SetSelect();
+        ShowRed(false);
     }
 }

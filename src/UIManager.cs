@@ -533,6 +533,7 @@ public class UIManager : MonoBehaviour
             HNSingleton<PersonalInfo>.Instance.ShowIntersitialCount = 0;
             HNSingleton<PersonalInfo>.Instance.ShowFullAdCount = 0;
             HNSingleton<PersonalInfo>.Instance.ShowNativeCount = 0;
+            HNSingleton<PersonalInfo>.Instance.HealthADCeiling = 0;
         }
         ClientNET.Instance.RequestSaveGameData(GameModular.LoginTime.ToString(), TimeManager.GetNowTimeDayInt().ToString());
     }

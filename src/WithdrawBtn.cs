@@ -168,7 +168,7 @@ public class WithdrawBtn : MonoBehaviour
             }
             else
             {
-                UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, $"请先提现{GetPrerequisitesIdMoney(PrerequisitesId) * 0.01f}元");
+                UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, $"请先提现{GetPrerequisitesIdMoney(PrerequisitesId) * 0.01}元");
             }
         });
     }

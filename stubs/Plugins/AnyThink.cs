@@ -77,13 +77,22 @@ namespace AnyThinkAds.Api
         public static readonly ATRewardedVideo Instance = new ATRewardedVideo();
         ATRewardedVideoListener listener;
         readonly HashSet<string> ready = new HashSet<string>();
+        // Set by tests: no fill, loads answer "load failed".
+        public static bool FailLoads;
+        // Loaded ads go with the app.
+        ATRewardedVideo() { EngineHost.Resetting += ready.Clear; }
 
         public void setListener(ATRewardedVideoListener listener) { Debug.Log("[AnyThink] ATRewardedVideo.setListener"); this.listener = listener; }
 
         public void loadVideoAd(string placementId, Dictionary<string, string> extra)
         {
             Debug.Log("[AnyThink] ATRewardedVideo.loadVideoAd " + placementId);
-            AnyThinkAds.ATEvent.ATEventQueue.Later(() => { ready.Add(placementId); listener?.onRewardedVideoAdLoaded(placementId); });
+            AnyThinkAds.ATEvent.ATEventQueue.Later(() =>
+            {
+                if (FailLoads) { listener?.onRewardedVideoAdLoadFail(placementId, "4001", "no fill"); return; }
+                ready.Add(placementId);
+                listener?.onRewardedVideoAdLoaded(placementId);
+            });
         }
 
         public bool hasAdReady(string placementId) => ready.Contains(placementId);
@@ -106,6 +115,7 @@ namespace AnyThinkAds.Api
         public static readonly ATNativeAd Instance = new ATNativeAd();
         ATNativeAdListener listener;
         readonly HashSet<string> ready = new HashSet<string>();
+        ATNativeAd() { EngineHost.Resetting += ready.Clear; }
 
         public void setListener(ATNativeAdListener listener) { Debug.Log("[AnyThink] ATNativeAd.setListener"); this.listener = listener; }
 

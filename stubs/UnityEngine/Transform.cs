@@ -80,7 +80,9 @@ namespace UnityEngine
         public Vector3 position { get => _parent == null ? lp : _parent.position + lp; set => lp = _parent == null ? value : value - _parent.position; }
         public Vector3 localScale { get => ls; set => ls = value; }
         public Vector3 localEulerAngles { get => le; set => le = value; }
-        public Vector3 eulerAngles { get => _parent == null ? le : _parent.eulerAngles + le; set => le = _parent == null ? value : value - _parent.eulerAngles; }
+        // As in Unity, read back within 0..360 whatever was set.
+        public Vector3 eulerAngles { get => Wrap(_parent == null ? le : _parent.eulerAngles + le); set => le = _parent == null ? value : value - _parent.eulerAngles; }
+        static Vector3 Wrap(Vector3 v) => new Vector3((v.x % 360 + 360) % 360, (v.y % 360 + 360) % 360, (v.z % 360 + 360) % 360);
     }
 
     public sealed class RectTransform : Transform

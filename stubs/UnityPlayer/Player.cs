@@ -43,10 +43,14 @@ namespace UnityPlayer
         static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 
         // A path from a root, or any unique ending of one; active objects win a tie.
+        // "PATH#N" takes the Nth of several matches, in tree order.
         public GameObject Find(string path)
         {
+            int hash = path.LastIndexOf('#'), nth = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             var hits = EngineHost.Roots.ToList().SelectMany(All).Where(g => { var p = PathOf(g); return p == path || p.EndsWith("/" + path); }).ToList();
             if (hits.Count > 1) hits = hits.Where(g => g.activeInHierarchy).ToList();
+            if (nth > 0) return hits.ElementAtOrDefault(nth - 1);
             if (hits.Count > 1) throw new InvalidOperationException("ambiguous: " + string.Join(", ", hits.Select(PathOf)));
             return hits.FirstOrDefault();
         }
@@ -116,7 +120,9 @@ namespace UnityPlayer
             foreach (var f in go.GetComponents<InputField>()) parts.Add(" [input: " + f.text + "]");
             foreach (var b in go.GetComponents<Button>()) parts.Add(b.interactable ? " [button]" : " [button](off)");
             foreach (var t in go.GetComponents<Toggle>()) parts.Add(t.isOn ? " [x]" : " [ ]");
-            foreach (var im in go.GetComponents<Image>()) if (im.fillAmount < 1) parts.Add(" (fill " + im.fillAmount.ToString("0.00") + ")");
+            foreach (var im in go.GetComponents<Image>())
+                if (im.fillAmount < 1) parts.Add(" (fill " + im.fillAmount.ToString("0.00") + ")");
+                else if (parts.Count == 0 && go.transform.childCount == 0) parts.Add(" [image" + (im.sprite != null ? " " + im.sprite.name : "") + "]");
             return parts.Count == 0 ? null : string.Concat(parts);
         }
 

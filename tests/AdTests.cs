@@ -15,8 +15,6 @@ public class AdTests : IDisposable
     public AdTests()
     {
         Console.SetOut(log);
-        // As in a fresh app: a native load answered just before the last world ended never reached its Loom step.
-        NativeAd.IsLoad = false;
     }
     public void Dispose() { Console.SetOut(console); }
 

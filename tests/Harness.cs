@@ -26,6 +26,8 @@ public static class Harness
         Environment.SetEnvironmentVariable("DEVICE_ID", device ?? "test-device-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("UNITY_DATA", dataDir ?? Path.Combine(Path.GetTempPath(), "unitydata-" + Guid.NewGuid().ToString("N")));
         HNSingleton<PersonalInfo>.Reset();
+        // A fresh app: no ad load left in flight by the previous test.
+        NativeAd.IsLoad = NativeAd.isAutoShow = RewardAd.IsLoad = RewardAd.isAutoShow = false;
         var player = new Player();
         player.Start();
         player.Wait(1);

@@ -34,6 +34,11 @@ public class InviteTests
         Assert.True(p.Tap("RecruitPanel/Bg/Top/RecruitBtn"));
         Assert.StartsWith("分享成功!", p.Text("DialogAutoClose/Bg/ContentTxt"));
         p.Wait(2);
+        LanberelPlugins.Social.ShareFails = true;
+        try { p.Tap("RecruitPanel/Bg/Top/RecruitBtn"); }
+        finally { LanberelPlugins.Social.ShareFails = false; }
+        Assert.StartsWith("分享失败!", p.Text("DialogAutoClose/Bg/ContentTxt"));
+        p.Wait(2);
 
         Assert.True(p.Tap("RecruitItem/ReceiveBtn"));
         p.Wait(1);

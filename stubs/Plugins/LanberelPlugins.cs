@@ -19,11 +19,15 @@ namespace LanberelPlugins
             callback(Setting("WECHAT_CODE", "wxcode-demo"), AppId);
         }
 
+        // Set by a test only: the user cancels the share.
+        public static bool ShareFails;
+
         // The callback gets (code, msg); a non-empty code means shared.
         public static void DirectShare(Platform platform, string title, string imagePath, string text, string url, Action<string, string> callback)
         {
             Debug.Log("[Social] DirectShare " + platform + " " + title + " | " + text + " | " + url);
-            callback("0", "shared");
+            if (ShareFails) callback("", "cancelled");
+            else callback("0", "shared");
         }
 
         public static void PlayVibration() => Debug.Log("[Social] PlayVibration");

@@ -43,5 +43,10 @@ public class GTDialog : MonoBehaviour
     {
         UIToolsTip.Instance.isShow = false;
         Destroy(gameObject);
+        if (UIToolsTip.Instance.DiallogInfoQueue.Count > 0)
+        {
+            DialogInfo next = UIToolsTip.Instance.DiallogInfoQueue.Dequeue();
+            UIToolsTip.Instance.OpenDialog(next.type, next.text, next.btnOnclickEvent, next.titleTxt);
+        }
     }
 }

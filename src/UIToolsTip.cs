@@ -61,14 +61,14 @@ public class UIToolsTip : MonoBehaviour
         {
             //添加到队列
             DiallogInfoQueue.Enqueue(dialogInfo);
-            // Dequeue runs straight after Enqueue, so the queue ends each call as it started and
-            // hands back its oldest entry. When the queue was empty, that entry is the dialog just
-            // built.
+            // While a dialog is showing, the new one waits in the queue until that one closes.
+            if (isShow)
+            {
+                return;
+            }
             dialogInfo = DiallogInfoQueue.Dequeue();
         }
 
-        // While a dialog is showing, any type other than AutoCloseCover returns here and is never
-        // opened.
         if (isShow && type != DialogType.AutoCloseCover)
         {
             return;

@@ -141,6 +141,20 @@ public class GuideTests
     }
 
     [Fact]
+    public void DoubledByAd_TheBindDialogWaitsForTheVideoCoinDialog()
+    {
+        Player p = Harness.Start();
+        ToSettlement(p);
+        Step(p, "Bg/CloseBtn");
+        p.Wait(1);
+        Step(p, "RedEnvelopeVessel/btn_DoubleReceive");
+        p.Wait(0.5f);
+        Assert.Equal("获得一个视频币", Txt(p, "DialogAutoClose/Bg/ContentTxt"));
+        p.Wait(2);
+        Assert.Equal("玩家提现和云存档需要绑定微信，是否进行绑定", Txt(p, "DialogOKCancel/Bg/ContentTxt"));
+    }
+
+    [Fact]
     public void BindWeChat_NewEndsTheGuide_KnownAccountReloadsIntoIt()
     {
         string code = "wx-guide-" + Guid.NewGuid().ToString("N");

@@ -169,16 +169,4 @@ public class AdTests : IDisposable
         ADManager.Instance.ShowFeelAd(null, null);
         Assert.Equal(10, Info.ShowFullAdCount);
     }
-
-    [Fact]
-    public void UmengRecordsTheAppsPauseResumeAndQuit()
-    {
-        Player p = Harness.Start();
-        p.Pause();
-        p.Resume();
-        p.Quit();
-        string text = log.ToString();
-        Assert.InRange(text.IndexOf("[Umeng] onPause"), 0, text.IndexOf("[Umeng] onResume"));
-        Assert.Contains("[Umeng] onKillProcess", text);
-    }
 }

@@ -5,13 +5,12 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InSine, OutSine, OutQuad }
-    public enum RotateMode { Fast, FastBeyond360 }
+    public enum Ease { InSine, OutQuad }
+    public enum RotateMode { FastBeyond360 }
     public delegate void TweenCallback();
 
     public abstract class Tween
     {
-        internal bool done;
         internal TweenCallback onComplete;
 
         // Advances by dt; answers the time left over once finished, or -1 while still running.
@@ -19,7 +18,6 @@ namespace DG.Tweening
 
         internal float Finish(float left)
         {
-            done = true;
             onComplete?.Invoke();
             return left;
         }
@@ -31,26 +29,24 @@ namespace DG.Tweening
         readonly Func<Vector3> get;
         readonly Action<Vector3> set;
         readonly float duration;
-        readonly bool shortest;
         Vector3 from, to;
         float elapsed;
         bool started;
         internal Ease ease = Ease.OutQuad;
 
-        internal Tweener(Transform target, Func<Vector3> get, Action<Vector3> set, Vector3 to, float duration, bool shortest = false)
+        internal Tweener(Transform target, Func<Vector3> get, Action<Vector3> set, Vector3 to, float duration)
         {
-            this.target = target; this.get = get; this.set = set; this.to = to; this.duration = duration; this.shortest = shortest;
+            this.target = target; this.get = get; this.set = set; this.to = to; this.duration = duration;
             DOTween.Add(this);
         }
 
         internal override float Step(float dt)
         {
-            if (done || target == null) { done = true; return dt; }
+            if (target == null) return dt;
             if (!started)
             {
                 started = true;
                 from = get();
-                if (shortest) to = new Vector3(from.x + Turn(to.x - from.x), from.y + Turn(to.y - from.y), from.z + Turn(to.z - from.z));
             }
             elapsed += dt;
             float t = duration > 0 ? Math.Min(elapsed / duration, 1f) : 1f;
@@ -59,18 +55,7 @@ namespace DG.Tweening
             return t < 1f ? -1f : Finish(elapsed - duration);
         }
 
-        static float Turn(float d) { d %= 360f; return d > 180f ? d - 360f : d < -180f ? d + 360f : d; }
-
-        float Eased(float t)
-        {
-            switch (ease)
-            {
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.OutQuad: return 1f - (1f - t) * (1f - t);
-                default: return t;
-            }
-        }
+        float Eased(float t) => ease == Ease.InSine ? 1f - (float)Math.Cos(t * Math.PI / 2) : 1f - (1f - t) * (1f - t);
     }
 
     public class Sequence : Tween
@@ -87,7 +72,6 @@ namespace DG.Tweening
 
         internal override float Step(float dt)
         {
-            if (done) return dt;
             for (; index < parts.Count; index++)
             {
                 dt = parts[index].Step(dt);
@@ -115,7 +99,7 @@ namespace DG.Tweening
             {
                 hooked = true;
                 EngineHost.Ticked += Tick;
-                EngineHost.Resetting += () => { foreach (var r in running) r.done = true; running.Clear(); };
+                EngineHost.Resetting += running.Clear;
             }
             running.Add(t);
         }
@@ -131,8 +115,9 @@ namespace DG.Tweening
     {
         public static Tweener DOMove(this Transform t, Vector3 to, float duration) => new Tweener(t, () => t.position, v => t.position = v, to, duration);
         public static Tweener DOScale(this Transform t, Vector3 to, float duration) => new Tweener(t, () => t.localScale, v => t.localScale = v, to, duration);
-        public static Tweener DORotate(this Transform t, Vector3 to, float duration, RotateMode mode = RotateMode.Fast) =>
-            new Tweener(t, () => t.eulerAngles, v => t.eulerAngles = v, to, duration, mode == RotateMode.Fast);
+        // FastBeyond360: turns the whole way from the current angles to the given ones.
+        public static Tweener DORotate(this Transform t, Vector3 to, float duration, RotateMode mode) =>
+            new Tweener(t, () => t.eulerAngles, v => t.eulerAngles = v, to, duration);
 
         public static Tweener SetEase(this Tweener t, Ease ease) { t.ease = ease; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }

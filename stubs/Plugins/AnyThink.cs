@@ -20,22 +20,14 @@ namespace AnyThinkAds.Api
         void onRewardedVideoAdLoadFail(string unitId, string code, string message);
         void onRewardedVideoAdPlayStart(string unitId, ATCallbackInfo callbackInfo);
         void onRewardedVideoAdPlayEnd(string unitId, ATCallbackInfo callbackInfo);
-        void onRewardedVideoAdPlayFail(string unitId, string code, string message);
         void onRewardedVideoAdPlayClosed(string unitId, bool isReward, ATCallbackInfo callbackInfo);
-        void onRewardedVideoAdPlayClicked(string unitId, ATCallbackInfo callbackInfo);
         void onReward(string unitId, ATCallbackInfo callbackInfo);
     }
 
     public interface ATNativeAdListener
     {
         void onAdLoaded(string placementId);
-        void onAdLoadFail(string placementId, string code, string message);
         void onAdImpressed(string placementId, ATCallbackInfo callbackInfo);
-        void onAdClicked(string placementId, ATCallbackInfo callbackInfo);
-        void onAdVideoStart(string placementId);
-        void onAdVideoEnd(string placementId);
-        void onAdVideoProgress(string placementId, int progress);
-        void onAdCloseButtonClicked(string placementId, ATCallbackInfo callbackInfo);
     }
 
     public struct ATSize
@@ -46,7 +38,7 @@ namespace AnyThinkAds.Api
 
     public static class ATNativeAdLoadingExtra
     {
-        public const string kATNativeAdLoadingExtraNativeAdSizeStruct = "native_ad_size_struct";
+        public const string kATNativeAdLoadingExtraNativeAdSizeStruct = "size";
     }
 
     public class ATNativeItemProperty
@@ -100,7 +92,7 @@ namespace AnyThinkAds.Api
         public void showAd(string placementId)
         {
             Debug.Log("[AnyThink] ATRewardedVideo.showAd " + placementId);
-            if (!ready.Remove(placementId)) { listener?.onRewardedVideoAdPlayFail(placementId, "4001", "no ad ready"); return; }
+            ready.Remove(placementId);
             var info = new ATCallbackInfo();
             Debug.Log("[AnyThink] rewarded video played " + info.getOriginJSONString());
             listener?.onRewardedVideoAdPlayStart(placementId, info);
@@ -130,7 +122,7 @@ namespace AnyThinkAds.Api
         public void renderAdToScene(string placementId, ATNativeAdView view)
         {
             Debug.Log("[AnyThink] ATNativeAd.renderAdToScene " + placementId);
-            if (!ready.Remove(placementId)) return;
+            ready.Remove(placementId);
             if (view.shown != null) UnityEngine.Object.Destroy(view.shown);
             // The SDK draws its own view over the game, in the rectangle of parentProperty (top-left origin).
             var p = view.config.parentProperty;
@@ -145,8 +137,8 @@ namespace AnyThinkAds.Api
         public void cleanAdView(string placementId, ATNativeAdView view)
         {
             Debug.Log("[AnyThink] ATNativeAd.cleanAdView " + placementId);
-            if (view?.shown != null) UnityEngine.Object.Destroy(view.shown);
-            if (view != null) view.shown = null;
+            if (view.shown != null) UnityEngine.Object.Destroy(view.shown);
+            view.shown = null;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Tracking (Reyun) attribution SDK: records logins and events in the log.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public class Tracking
@@ -9,6 +8,6 @@ public class Tracking
 
     public void login(string accountId) => Debug.Log("[Tracking] login " + accountId);
 
-    public void setEvent(string eventName, Dictionary<string, string> extra = null) =>
-        Debug.Log("[Tracking] setEvent " + eventName + (extra == null ? "" : " " + string.Join(", ", extra.Select(p => p.Key + "=" + p.Value))));
+    // The game sends no extra data.
+    public void setEvent(string eventName, Dictionary<string, string> extra = null) => Debug.Log("[Tracking] setEvent " + eventName);
 }

@@ -6,11 +6,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class UnityException : Exception
-    {
-        public UnityException(string message) : base(message) { }
-    }
-
     // A phone's screen.
     public static class Screen
     {
@@ -21,12 +16,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }
-
-    public enum RuntimePlatform { Android = 11, IPhonePlayer = 8 }
 
     public static class Application
     {
@@ -41,7 +33,6 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
 
@@ -74,7 +65,7 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
+        public float volume { get; set; }
         public bool mute { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
@@ -82,48 +73,25 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) { }
     }
 
-    public class Texture : Object
+    public sealed class Texture2D : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public sealed class Texture2D : Texture
-    {
-        internal Texture2D() { }
+        public int width { get; private set; }
+        public int height { get; private set; }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        // Takes the size of a PNG or JPEG image; false for anything else.
+        // Takes the size of a PNG image (the server's pictures); false for anything else.
         public bool LoadImage(byte[] data)
         {
-            if (data == null || data.Length < 24) return false;
-            if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-            {
-                width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-                height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-                return true;
-            }
-            if (data[0] != 0xFF || data[1] != 0xD8) return false;
-            for (int i = 2; i + 8 < data.Length;)
-            {
-                if (data[i] != 0xFF) { i++; continue; }
-                int marker = data[i + 1], len = data[i + 2] << 8 | data[i + 3];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    height = data[i + 5] << 8 | data[i + 6];
-                    width = data[i + 7] << 8 | data[i + 8];
-                    return true;
-                }
-                i += 2 + len;
-            }
-            return false;
+            if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
+            width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+            height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+            return true;
         }
     }
 
     public sealed class Sprite : Object
     {
         public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

@@ -4,19 +4,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
     public class Behaviour : Component
     {
-        internal bool enabledSelf = true;
-        public bool enabled
-        {
-            get => enabledSelf;
-            set { if (enabledSelf == value) return; enabledSelf = value; if (this is MonoBehaviour m) Engine.EnabledChanged(m); }
-        }
-        public bool isActiveAndEnabled => enabledSelf && go != null && go.activeInHierarchy;
+        public bool isActiveAndEnabled => go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -28,7 +21,7 @@ namespace UnityEngine
         {
             if (!gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine on inactive object " + name);
                 return null;
             }
             var c = new Coroutine { owner = this };
@@ -37,14 +30,12 @@ namespace UnityEngine
             Engine.Run(c);
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopAllCoroutines() { foreach (var c in Engine.Coroutines) if (c.owner == this) c.done = true; }
 
         public void Invoke(string methodName, float time) => Engine.Invokes.Add((this, methodName, Time.time + time));
     }
 
-    public class YieldInstruction { }
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -53,12 +44,12 @@ namespace UnityEngine
         internal bool done;
         internal int stepped = -1;
     }
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
     }
@@ -69,7 +60,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<(MonoBehaviour owner, string method, float at)> Invokes = new List<(MonoBehaviour, string, float)>();
-        internal static readonly List<(Object obj, float at)> PendingDestroys = new List<(Object, float)>();
+        internal static readonly List<GameObject> PendingDestroys = new List<GameObject>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         // Unity finds its messages by name, at any access level, in the script class and its bases.
@@ -88,10 +79,7 @@ namespace UnityEngine
         {
             var mi = Method(b.GetType(), name, args.Length);
             if (mi == null) return;
-            try
-            {
-                if (mi.Invoke(b, args) is IEnumerator e && b.gameObject.activeInHierarchy) b.StartCoroutine(e);
-            }
+            try { mi.Invoke(b, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
@@ -125,37 +113,17 @@ namespace UnityEngine
         internal static void Wake(MonoBehaviour m)
         {
             if (!m.awoken) { m.awoken = true; Call(m, "Awake"); }
-            if (!m.destroyed && m.enabledSelf && !m.live && m.gameObject.activeInHierarchy) { m.live = true; Call(m, "OnEnable"); }
-        }
-        internal static void EnabledChanged(MonoBehaviour m)
-        {
-            if (m.enabledSelf && m.awoken && !m.live && m.gameObject.activeInHierarchy) { m.live = true; Call(m, "OnEnable"); }
-            else if (!m.enabledSelf && m.live) { m.live = false; Call(m, "OnDisable"); }
+            if (!m.destroyed && !m.live && m.gameObject.activeInHierarchy) { m.live = true; Call(m, "OnEnable"); }
         }
 
-        internal static void DestroyNow(Object obj, bool callbacks)
+        internal static void DestroyNow(GameObject go, bool callbacks)
         {
-            if (!obj) return;
-            if (obj is GameObject go)
-            {
-                if (callbacks) Teardown(go);
-                if (go.destroyed) return;
-                var t = go.transform;
-                if (t._parent != null) t._parent.children.Remove(t); else Roots.Remove(go);
-                Mark(go);
-            }
-            else if (obj is Component c)
-            {
-                if (c is Transform) return;
-                if (callbacks && c is MonoBehaviour m)
-                {
-                    if (m.live) { m.live = false; Call(m, "OnDisable"); }
-                    if (m.awoken) Call(m, "OnDestroy");
-                }
-                c.go.components.Remove(c);
-                Forget(c);
-            }
-            else obj.destroyed = true;
+            if (!go) return;
+            if (callbacks) Teardown(go);
+            if (go.destroyed) return;
+            var t = go.transform;
+            if (t._parent != null) t._parent.children.Remove(t); else Roots.Remove(go);
+            Mark(go);
         }
         static void Teardown(GameObject go)
         {
@@ -181,88 +149,12 @@ namespace UnityEngine
             }
         }
 
-        // Instantiate: copy the hierarchy; references into the copied hierarchy point at the copies.
-        internal static Object Clone(Object original, Transform parent, bool stays)
+        // Instantiate: prefabs are blank (Resources.Load), so a copy is a new object of that name.
+        internal static GameObject Clone(GameObject original, Transform parent)
         {
-            var src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null) { var o = original.ShallowCopy(); o.destroyed = false; return o; }
-            var map = new Dictionary<Object, Object>();
-            var copy = CopyTree(src, map);
-            copy.name = src.name + "(Clone)";
-            foreach (var kv in map) if (kv.Key is Component c && !(c is Transform)) CopyFields(c, (Component)kv.Value, map);
-            if (parent != null) { copy.transform.SetParent(parent, stays); copy.template = false; }
-            else { copy.template = false; Roots.Add(copy); Changed(copy, false); }
-            return original is GameObject ? copy : map[original];
-        }
-        static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
-        {
-            var go = new GameObject(src.name, true) { self = src.self };
-            map[src] = go;
-            map[src.transform] = go.transform;
-            RectTransform a = (RectTransform)src.transform, b = (RectTransform)go.transform;
-            b.localPosition = a.localPosition; b.localScale = a.localScale; b.localEulerAngles = a.localEulerAngles;
-            b.sizeDelta = a.sizeDelta; b.pivot = a.pivot; b.anchorMin = a.anchorMin; b.anchorMax = a.anchorMax;
-            foreach (var c in src.components.ToArray())
-            {
-                if (c is Transform || c.destroyed) continue;
-                var n = c.GetType().Assembly == typeof(Engine).Assembly ? (Component)c.ShallowCopy() : (Component)Activator.CreateInstance(c.GetType(), true);
-                if (n is MonoBehaviour m) { m.awoken = m.started = m.live = false; m.enabledSelf = ((Behaviour)c).enabledSelf; }
-                go.Attach(n);
-                map[c] = n;
-            }
-            foreach (var t in src.transform.children.ToArray())
-            {
-                var child = CopyTree(t.gameObject, map);
-                child.template = false;
-                child.transform._parent = go.transform;
-                go.transform.children.Add(child.transform);
-            }
-            return go;
-        }
-        // Engine components: all fields were copied, re-point references. Game scripts: copy what Unity serializes.
-        static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
-        {
-            if (src.GetType().Assembly == typeof(Engine).Assembly)
-            {
-                for (var t = dst.GetType(); t != typeof(Component); t = t.BaseType)
-                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (f.GetValue(dst) is Object o && map.TryGetValue(o, out var m)) f.SetValue(dst, m);
-                dst.Cloned();
-            }
-            else CopySerialized(src, dst, src.GetType(), map, 0);
-        }
-        static void CopySerialized(object src, object dst, Type type, Dictionary<Object, Object> map, int depth)
-        {
-            for (var t = type; t != null && t.Assembly != typeof(Engine).Assembly && t != typeof(object); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serialized(f.FieldType))
-                        f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
-        }
-        static bool Serialized(Type t) =>
-            t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(UnityEventBase).IsAssignableFrom(t) || t.IsArray
-            || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            || (t.IsClass && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false));
-        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
-        {
-            switch (v)
-            {
-                case null: return null;
-                case string _: return v;
-                case Object o: return map.TryGetValue(o, out var m) ? m : o;
-                case UnityEventBase e: return Activator.CreateInstance(e.GetType());
-                case Array a:
-                    var na = (Array)a.Clone();
-                    for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, depth), i);
-                    return na;
-                case IList l when v.GetType().IsGenericType:
-                    var nl = (IList)Activator.CreateInstance(v.GetType());
-                    foreach (var x in l) nl.Add(CopyValue(x, map, depth));
-                    return nl;
-            }
-            if (v.GetType().IsValueType || depth >= 10) return v;
-            var n = Activator.CreateInstance(v.GetType(), true);
-            CopySerialized(v, n, v.GetType(), map, depth + 1);
-            return n;
+            var copy = new GameObject(original.name + "(Clone)");
+            if (parent != null) copy.transform.SetParent(parent, false);
+            return copy;
         }
 
         // Coroutines: run until the next yield; resume when what was yielded is over.
@@ -274,7 +166,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds _ when Time.time < c.until: return;
                 case AsyncOperation a when !a.isDone: return;
-                case Coroutine w when !w.done: return;
             }
             Run(c);
         }
@@ -312,11 +203,9 @@ namespace UnityEngine
             Coroutines.RemoveAll(c => c.done);
             foreach (var i in Invokes.ToArray())
                 if (i.at <= Time.time && Invokes.Remove(i)) Call(i.owner, i.method);
-            foreach (var m in Behaviours.ToArray())
-                if (!m.destroyed && m.started && m.isActiveAndEnabled && Has(m, "LateUpdate")) Call(m, "LateUpdate");
-            var due = PendingDestroys.Where(p => p.at <= Time.time).ToList();
-            PendingDestroys.RemoveAll(p => p.at <= Time.time);
-            foreach (var p in due) DestroyNow(p.obj, true);
+            var due = PendingDestroys.ToList();
+            PendingDestroys.Clear();
+            foreach (var o in due) DestroyNow(o, true);
         }
 
         internal static void Clear()

@@ -26,22 +26,6 @@ namespace UnityEngine.Networking
         public byte[] data { get; internal set; }
         public string text => data == null ? "" : Encoding.UTF8.GetString(data);
     }
-    public sealed class DownloadHandlerBuffer : DownloadHandler { }
-
-    public class UploadHandler
-    {
-        public byte[] data { get; protected set; }
-        public string contentType { get; set; }
-    }
-    public sealed class UploadHandlerRaw : UploadHandler
-    {
-        public UploadHandlerRaw(byte[] data) { this.data = data; }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
 
     public class UnityWebRequest : IDisposable
     {
@@ -51,31 +35,25 @@ namespace UnityEngine.Networking
 
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
         Task<(long code, byte[] body, string error)> task;
-        UnityWebRequestAsyncOperation op;
+        AsyncOperation op;
+        byte[] form;
 
         public string url { get; set; }
         public string method { get; set; }
-        public int timeout { get; set; }
-        public DownloadHandler downloadHandler { get; set; }
-        public UploadHandler uploadHandler { get; set; }
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
-        public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, "POST")
-        {
-            downloadHandler = new DownloadHandlerBuffer(),
-            uploadHandler = new UploadHandlerRaw(formData.data) { contentType = "application/x-www-form-urlencoded" },
-        };
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
+        public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, "POST") { form = formData.data };
 
         public void SetRequestHeader(string name, string value) => headers.Add(new KeyValuePair<string, string>(name, value));
 
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public AsyncOperation SendWebRequest()
         {
-            op = new UnityWebRequestAsyncOperation { webRequest = this };
+            op = new AsyncOperation();
             var token = resetting.Token;
             task = Task.Run(() => Send(token));
             inFlight.Add(this);
@@ -96,27 +74,19 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using var cts = CancellationTokenSource.CreateLinkedTokenSource(reset);
-                if (timeout > 0) cts.CancelAfter(timeout * 1000);
                 var msg = new HttpRequestMessage(new HttpMethod(method), Address(url));
-                if (uploadHandler != null)
+                if (form != null)
                 {
-                    msg.Content = new ByteArrayContent(uploadHandler.data ?? new byte[0]);
-                    if (uploadHandler.contentType != null) msg.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
+                    msg.Content = new ByteArrayContent(form);
+                    msg.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
                 }
-                foreach (var h in headers)
-                    if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null)
-                    {
-                        msg.Content.Headers.Remove(h.Key);
-                        msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
-                using var resp = await client.SendAsync(msg, cts.Token);
-                byte[] body = await resp.Content.ReadAsByteArrayAsync(cts.Token);
+                foreach (var h in headers) msg.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                using var resp = await client.SendAsync(msg, reset);
+                byte[] body = await resp.Content.ReadAsByteArrayAsync(reset);
                 int code = (int)resp.StatusCode;
-                return (code, body, code >= 400 ? "HTTP/1.1 " + code + " " + resp.ReasonPhrase : null);
+                return (code, body, code >= 400 ? "HTTP " + code + " " + resp.ReasonPhrase : null);
             }
-            catch (OperationCanceledException) { return (0, null, "Request timeout"); }
-            catch (HttpRequestException) { return (0, null, "Cannot connect to destination host"); }
+            catch (HttpRequestException) { return (0, null, "connection failed"); }
             catch (Exception e) { return (0, null, e.Message); }
         }
 
@@ -130,8 +100,8 @@ namespace UnityEngine.Networking
                 var (code, body, err) = r.task.Result;
                 r.responseCode = code;
                 r.error = err;
-                if (r.downloadHandler != null) r.downloadHandler.data = body;
-                r.isDone = r.op.isDone = true;
+                r.downloadHandler.data = body;
+                r.op.isDone = true;
             }
         }
         internal static bool Busy => inFlight.Exists(r => !r.task.IsCompleted);

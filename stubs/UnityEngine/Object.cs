@@ -18,21 +18,17 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => o is Object x ? this == x : o == null && IsNull(this);
         public override int GetHashCode() => base.GetHashCode();
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
 
-        // Unity destroys at the end of the frame (or after t seconds of game time).
-        public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.PendingDestroys.Add((obj, Time.time + t)); }
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj, true);
+        // Unity destroys at the end of the frame.
+        public static void Destroy(GameObject obj) { if (obj) Engine.PendingDestroys.Add(obj); }
+        public static void DestroyImmediate(GameObject obj) => Engine.DestroyNow(obj, true);
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go && go.transform._parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-            else if (go) go.keep = true;
+            if (go) go.keep = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays);
+        public static GameObject Instantiate(GameObject original, Transform parent) => Engine.Clone(original, parent);
     }
 
     public sealed class GameObject : Object
@@ -42,9 +38,8 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        // A template (prefab, or a clone being built) is out of the world: no lifecycle until it is placed.
+        // A template (a prefab from Resources) is out of the world: no lifecycle.
         internal GameObject(string name, bool template)
         {
             this.name = name;
@@ -93,19 +88,15 @@ namespace UnityEngine
         }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
 
-        // Finds an active object by name or path; a missing one is created (active, at the root).
+        // Finds an active object by name; a missing one is created (active, at the root).
         public static GameObject Find(string name)
         {
-            string[] parts = name.Split('/');
-            GameObject found = null;
             foreach (var r in Engine.Roots)
             {
-                var t = parts.Length > 1 ? (r.name == parts[0] ? r.transform.Lookup(parts, 1) : null) : r.transform.Search(parts[0]);
-                if (t != null && t.gameObject.activeInHierarchy) { found = t.gameObject; break; }
+                var t = r.transform.Search(name);
+                if (t != null) return t.gameObject;
             }
-            if (found != null) return found;
-            var root = Engine.Roots.FirstOrDefault(r => r.name == parts[0] && r.activeInHierarchy) ?? new GameObject(parts[0]);
-            return parts.Length > 1 ? root.transform.Find(string.Join("/", parts.Skip(1))).gameObject : root;
+            return new GameObject(name);
         }
     }
 
@@ -116,10 +107,7 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        // Engine components re-make what must not be shared with the original after Instantiate.
-        internal virtual void Cloned() { }
     }
 
     public static class Resources
@@ -130,7 +118,7 @@ namespace UnityEngine
         // Content is not written: a blank prefab or asset named after the path's last part, the same one each time.
         public static T Load<T>(string path) where T : Object
         {
-            if (!cache.TryGetValue((typeof(T), path), out var o) || o.destroyed)
+            if (!cache.TryGetValue((typeof(T), path), out var o))
             {
                 string n = path.Substring(path.LastIndexOf('/') + 1);
                 o = typeof(T) == typeof(GameObject) ? new GameObject(n, true) : (Object)Activator.CreateInstance(typeof(T), true);

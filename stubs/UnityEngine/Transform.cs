@@ -1,31 +1,26 @@
 // Stand-in for the Unity engine (part): Transform and RectTransform.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal readonly List<Transform> children = new List<Transform>();
         Vector3 lp, ls = Vector3.one, le;
 
-        public Transform parent { get => _parent; set => SetParent(value, true); }
-        public Transform root => _parent == null ? this : _parent.root;
+        public Transform parent => _parent;
         public int childCount => children.Count;
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        public void SetParent(Transform p) => SetParent(p, true);
+        // Callers pass worldPositionStays false: the local position is kept.
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent) return;
             var go = gameObject;
             bool was = go.activeInHierarchy;
-            Vector3 wp = position;
             if (_parent != null) _parent.children.Remove(this); else Engine.Roots.Remove(go);
             _parent = p;
             if (p != null) p.children.Add(this); else if (!go.template) Engine.Roots.Add(go);
-            if (worldPositionStays) position = wp;
             Engine.Changed(go, was);
         }
 
@@ -41,12 +36,6 @@ namespace UnityEngine
             }
             return t;
         }
-        internal Transform Lookup(string[] parts, int from)
-        {
-            Transform t = this;
-            for (int i = from; i < parts.Length && t != null; i++) t = t.children.Find(x => !x.destroyed && x.name == parts[i]);
-            return t;
-        }
         internal Transform Search(string n)
         {
             if (!gameObject.activeInHierarchy) return null;
@@ -57,7 +46,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
-            if (index < 0) throw new UnityException("Transform child out of bounds");
             while (children.Count <= index) new GameObject("Child" + children.Count).transform.SetParent(this, false);
             return children[index];
         }
@@ -79,7 +67,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Vector3 position { get => _parent == null ? lp : _parent.position + lp; set => lp = _parent == null ? value : value - _parent.position; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => le; set => le = value; }
         // As in Unity, read back within 0..360 whatever was set.
         public Vector3 eulerAngles { get => Wrap(_parent == null ? le : _parent.eulerAngles + le); set => le = _parent == null ? value : value - _parent.eulerAngles; }
         static Vector3 Wrap(Vector3 v) => new Vector3((v.x % 360 + 360) % 360, (v.y % 360 + 360) % 360, (v.z % 360 + 360) % 360);
@@ -89,8 +76,8 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta { get; set; }
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin { get; set; }
+        public Vector2 anchorMax { get; set; }
         public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
         public Vector2 anchoredPosition
         {

@@ -8,32 +8,18 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public abstract class UnityEventBase { }
-
-    // Listeners run in the order added; a listener added or removed during Invoke takes effect next time.
-    public class UnityEvent : UnityEventBase
+    // Listeners run in the order added; a listener added during Invoke takes effect next time.
+    public class UnityEvent
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
     }
-    public class UnityEvent<T0> : UnityEventBase
+    public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
-    }
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
-        public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var c in calls.ToArray()) c(arg0, arg1); }
     }
 }
 
@@ -41,7 +27,7 @@ namespace UnityEngine
 {
     public sealed class Canvas : Behaviour { }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleCenter, MiddleRight, LowerCenter, LowerRight }
 }
 
 namespace UnityEngine.UI
@@ -58,8 +44,7 @@ namespace UnityEngine.UI
 
     public abstract class Graphic : UIBehaviour
     {
-        public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
+        public Color color { get; set; }
         public RectTransform rectTransform => (RectTransform)transform;
     }
 
@@ -87,10 +72,10 @@ namespace UnityEngine.UI
             foreach (char ch in text ?? "")
             {
                 int i = vh.currentVertCount;
-                vh.AddVert(new Vector3(x, y), color);
-                vh.AddVert(new Vector3(x + s, y), color);
-                vh.AddVert(new Vector3(x + s, y - s), color);
-                vh.AddVert(new Vector3(x, y - s), color);
+                vh.AddVert(new Vector3(x, y));
+                vh.AddVert(new Vector3(x + s, y));
+                vh.AddVert(new Vector3(x + s, y - s));
+                vh.AddVert(new Vector3(x, y - s));
                 vh.AddTriangle(i, i + 1, i + 2);
                 vh.AddTriangle(i + 2, i + 3, i);
                 if (ch == '\n') { x = 0; y -= s; } else x += s;
@@ -103,7 +88,6 @@ namespace UnityEngine.UI
     public struct UIVertex
     {
         public Vector3 position;
-        public Color32 color;
     }
 
     public class VertexHelper
@@ -112,7 +96,7 @@ namespace UnityEngine.UI
         readonly List<int> indices = new List<int>();
         public int currentVertCount => verts.Count;
         public int currentIndexCount => indices.Count;
-        public void AddVert(Vector3 position, Color32 color) => verts.Add(new UIVertex { position = position, color = color });
+        public void AddVert(Vector3 position) => verts.Add(new UIVertex { position = position });
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
         public void SetUIVertex(UIVertex vertex, int i) => verts[i] = vertex;
         // The triangle list as a stream: each index's vertex in turn (6 a quad).
@@ -135,36 +119,24 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; private set; } = new ButtonClickedEvent();
-        internal override void Cloned() => onClick = new ButtonClickedEvent();
+        public UnityEvent onClick { get; } = new UnityEvent();
     }
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool> { }
         bool on;
-        public ToggleEvent onValueChanged { get; private set; } = new ToggleEvent();
+        public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
         public bool isOn
         {
             get => on;
             set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
         }
-        internal override void Cloned() => onValueChanged = new ToggleEvent();
     }
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
-        public class OnChangeEvent : UnityEvent<string> { }
         string value = "";
-        public SubmitEvent onEndEdit { get; private set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; private set; } = new OnChangeEvent();
-        public string text
-        {
-            get => value;
-            set { string v = value ?? ""; if (this.value == v) return; this.value = v; onValueChanged.Invoke(v); }
-        }
-        internal override void Cloned() { onEndEdit = new SubmitEvent(); onValueChanged = new OnChangeEvent(); }
+        public UnityEvent<string> onEndEdit { get; } = new UnityEvent<string>();
+        public string text { get => value; set => this.value = value ?? ""; }
     }
 }

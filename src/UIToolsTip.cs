@@ -69,11 +69,6 @@ public class UIToolsTip : MonoBehaviour
             dialogInfo = DiallogInfoQueue.Dequeue();
         }
 
-        if (isShow && type != DialogType.AutoCloseCover)
-        {
-            return;
-        }
-
         isShow = true;
 
         Transform dialog = null;

@@ -28,10 +28,11 @@ public class OnlineRedControl : MonoBehaviour
         // value1 of the CDpackCeiling constant. The cooldown stops once RedPackCount equals it.
         CDpackCeiling = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "CDpackCeiling").value1;
 
-        // A day value differing from today means a new day, which restarts the full cooldown and
-        // saves it to the server at once.
+        // A day value differing from today means a new day, which starts the day's count again,
+        // restarts the full cooldown and saves both to the server at once.
         if (HNSingleton<PersonalInfo>.Instance.LastOfflineTime != TimeManager.GetNowTimeDayInt())
         {
+            HNSingleton<PersonalInfo>.Instance.cDPackDatas.RedPackCount = 0;
             HNSingleton<PersonalInfo>.Instance.cDPackDatas.CDPackTime = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "CDPackTime").value1;
             CDPackTime = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "CDPackTime").value1;
             IsStart = true;

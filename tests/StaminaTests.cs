@@ -227,12 +227,12 @@ public class StaminaTests
     }
 
     [Fact]
-    public void RedPackHidesAtTheDaysCount_AndItsStateIsReadBackAtTheNextStart()
+    public void RedPackHidesAtTheDaysCount_AndItsStateIsReadBackAtTheNextStart_ThenANewDayCountsAgain()
     {
         string device = "redpack-" + Guid.NewGuid().ToString("N");
         Player p = Harness.Start(device);
         Info.cDPackDatas.RedPackCount = 9; // CDpackCeiling 10
-        OpenRedPack(p);
+        int first = OpenRedPack(p);
         p.Tap("btn_DoubleReceive");
         p.Wait(3);
         Assert.Equal(10, Info.cDPackDatas.RedPackCount);
@@ -241,5 +241,16 @@ public class StaminaTests
         p = Harness.Start(device);
         Assert.Equal(10, Info.cDPackDatas.RedPackCount);
         Assert.False(p.Find("CDPackBtn").activeSelf);
+
+        // The player's clock a day later: the last login was yesterday.
+        Me.Modules["LoginTime"] = (TimeManager.GetNowTimeDayInt() - 1).ToString();
+        p = Harness.Start(device);
+        Assert.True(p.Find("CDPackBtn").activeSelf);
+        Assert.Contains("\"RedPackCount\":0", Me.Modules["CDPack"]);
+        int money = OpenRedPack(p);
+        p.Tap("btn_DoubleReceive");
+        p.Wait(3);
+        Assert.Equal(first + money, Me.Red);
+        Assert.Equal(1, Info.cDPackDatas.RedPackCount);
     }
 }

@@ -13,8 +13,8 @@ using Debug = UnityEngine.Debug;
 public class ClientNET : MonoBehaviour
 {
 
-    private const string DoMainName = "http://api.game.example";//域名地址
-    private const string DoClientName = "http://auth.game.example";//域名地址
+    private const string DoMainName = "https://api.game.example";//域名地址
+    private const string DoClientName = "https://auth.game.example";//域名地址
 
 
     string token = "";
@@ -23,48 +23,48 @@ public class ClientNET : MonoBehaviour
 
     UnityWebRequest web;
 
-    string CheckVersionUrl = "http://api.game.example/api/games_version";//检测版本
+    string CheckVersionUrl = "https://api.game.example/api/games_version";//检测版本
 
     string WXLoginURL = DoMainName + "/api/wxApp/wxRegisterS";//微信登录
     string WXRegisterUrL = DoMainName + "/api/wxApp/wxRegisterQ";//服务器获取玩家数据
     string AnonymousLoginURL = DoMainName + "/api/wxApp/AnonymousRegister";//匿名登入
     string WXBindURL = DoMainName + "/api/wxApp/bind";//绑定
     string AppleLoginURL = DoMainName + "/api/Apple/login";//苹果登录
-    string LoginURL = "http://api.game.example/api/login";//登录
-    string GetChannelAdvertUrl = "http://api.game.example/api/user/channel_advert";//获取媒体配置
+    string LoginURL = "https://api.game.example/api/login";//登录
+    string GetChannelAdvertUrl = "https://api.game.example/api/user/channel_advert";//获取媒体配置
 
 
-    string UserDataURL = "http://api.game.example/api/user";//获取玩家信息
+    string UserDataURL = "https://api.game.example/api/user";//获取玩家信息
     string CloudConfigURL = "https://res.game.example/bp/CloudConfig.json";//获取游戏配置信息
     string GamesModuleInitURL = "https://res.game.example/bp/GamesModuleInit.json";//桌面服务器配置
     string PlayerGameDataURL = DoMainName + "/api/compass/sethotmap";//存储玩家游戏数据
     string GetPlayerGameDataURL = DoMainName + "/api/compass/gethotmap";//获取玩家游戏数据
 
     string UpdateLevelUrl = DoMainName + "/api/user/update";//更新玩家等级
-    string WithdrawalAmountListURL = "http://api.game.example/api/Pay/wxVideoCoinPaymentStatus";//提现金额列表
-    string WithDrawRecordUrl = "http://api.game.example/api/Pay/wxVideoCoinPaymentRecords";//提现记录
-    string WithDrawUrl = "http://api.game.example/api/Pay/wxVideoCoinPayment";//请求提现
+    string WithdrawalAmountListURL = "https://api.game.example/api/Pay/wxVideoCoinPaymentStatus";//提现金额列表
+    string WithDrawRecordUrl = "https://api.game.example/api/Pay/wxVideoCoinPaymentRecords";//提现记录
+    string WithDrawUrl = "https://api.game.example/api/Pay/wxVideoCoinPayment";//请求提现
     string RequestSignInUrl = DoMainName + "/api/Sign/signIn";//看广告签到
-    string ExpressRewardAdUrl = "http://api.game.example/api/advert/create";//初始化激励视频广告
-    string CheckADUrl = "http://api.game.example/api/advert/check_v2";//激励视屏发放数据验证
-    string RewardVideoPlayEndsUrl = "http://api.game.example/api/advert/top_on";//激励视频播放完毕
-    string GetClientGameDataUrl = "http://api.game.example/api/compass/show";//获取客户端测试数据
-    string UpdateClientGameDataUrl = "http://api.game.example/api/compass/update";//保存客户端测试数据
-    string EnergyTaskListUrl = "http://api.game.example/api/family/energy_task";//请求家族伙伴列表
-    string ChargeInviteUrl = "http://api.game.example/api/family/charge";//邀请充值成功
-    string UpdateGoldUrl = "http://api.game.example/api/user/red";//更新红包次数
-    string WXOrderInquiryUrl = "http://api.game.example/api/Pay/wxOrdinaryPaymentOrderStatus";//微信订单查询
-    string UserRankingUrl = "http://api.game.example/api/user/rank/v1";//上传总排行
-    string UserRankingListUrl = "http://api.game.example/api/user/rank/show";//全排行榜
-    string UserScorcUrl = "http://api.game.example/api/user/rank";//更新个人最高分
-    string UpdateGameRecordingURL = "http://api.game.example/api/user/user_games_over_log";//游戏数据记录
-    string WXQRCodeUrl = "http://api.game.example/api/qrcode";//微信二维码链接
-    string GameBroadcastUrl = "http://api.game.example/api/lamp";//游戏通知
+    string ExpressRewardAdUrl = "https://api.game.example/api/advert/create";//初始化激励视频广告
+    string CheckADUrl = "https://api.game.example/api/advert/check_v2";//激励视屏发放数据验证
+    string RewardVideoPlayEndsUrl = "https://api.game.example/api/advert/top_on";//激励视频播放完毕
+    string GetClientGameDataUrl = "https://api.game.example/api/compass/show";//获取客户端测试数据
+    string UpdateClientGameDataUrl = "https://api.game.example/api/compass/update";//保存客户端测试数据
+    string EnergyTaskListUrl = "https://api.game.example/api/family/energy_task";//请求家族伙伴列表
+    string ChargeInviteUrl = "https://api.game.example/api/family/charge";//邀请充值成功
+    string UpdateGoldUrl = "https://api.game.example/api/user/red";//更新红包次数
+    string WXOrderInquiryUrl = "https://api.game.example/api/Pay/wxOrdinaryPaymentOrderStatus";//微信订单查询
+    string UserRankingUrl = "https://api.game.example/api/user/rank/v1";//上传总排行
+    string UserRankingListUrl = "https://api.game.example/api/user/rank/show";//全排行榜
+    string UserScorcUrl = "https://api.game.example/api/user/rank";//更新个人最高分
+    string UpdateGameRecordingURL = "https://api.game.example/api/user/user_games_over_log";//游戏数据记录
+    string WXQRCodeUrl = "https://api.game.example/api/qrcode";//微信二维码链接
+    string GameBroadcastUrl = "https://api.game.example/api/lamp";//游戏通知
 
-    string LastRankListUrl = "http://api.game.example/api/user/rank/last_show";//历史排行榜数据
-    string RankPoolUrl = "http://api.game.example/api/Pay/RankPaymentConfig";//排行奖池
-    string ADReportUrl = "http://api.game.example/api/advert_income_flow";//广告数据上报
-    string RankPaymentUrl = "http://api.game.example/api/Pay/RankPayment";//参加排行赛
+    string LastRankListUrl = "https://api.game.example/api/user/rank/last_show";//历史排行榜数据
+    string RankPoolUrl = "https://api.game.example/api/Pay/RankPaymentConfig";//排行奖池
+    string ADReportUrl = "https://api.game.example/api/advert_income_flow";//广告数据上报
+    string RankPaymentUrl = "https://api.game.example/api/Pay/RankPayment";//参加排行赛
 
     public string Token
     {
@@ -221,7 +221,7 @@ public class ClientNET : MonoBehaviour
             yield break;
         }
         WWWForm form = new WWWForm();
-        web = UnityWebRequest.Post(GetClientGameDataUrl, form);
+        UnityWebRequest web = UnityWebRequest.Post(GetClientGameDataUrl, form);
         web.SetRequestHeader("Authorization", "Bearer " + token);
         yield return web.SendWebRequest();
         RequestCallBackData backData = new RequestCallBackData();
@@ -300,6 +300,16 @@ public class ClientNET : MonoBehaviour
             {
                 backData.result = false;
                 backData.code = www.responseCode.ToString();
+                requestConfigCallBack(backData);
+            }
+        }
+        else
+        {
+            Dictionary<string, object> data = deserializeToDictionary(www.downloadHandler.text);
+            backData.result = data["status"].ToString().ToLower() == "true";
+            backData.msg = data["msg"].ToString();
+            if (requestConfigCallBack != null)
+            {
                 requestConfigCallBack(backData);
             }
         }
@@ -1607,8 +1617,8 @@ public class ClientNET : MonoBehaviour
             else
             {
                 backData.result = true;
-                HNSingleton<PersonalInfo>.Instance.UserName = userData["nickname"].ToString();
-                HNSingleton<PersonalInfo>.Instance.Avatar = userData["headimgurl"].ToString();
+                if (userData.ContainsKey("nickname")) HNSingleton<PersonalInfo>.Instance.UserName = userData["nickname"].ToString();
+                if (userData.ContainsKey("headimgurl")) HNSingleton<PersonalInfo>.Instance.Avatar = userData["headimgurl"].ToString();
                 if (requestDataCallback != null)
                 {
                     requestDataCallback(backData);
@@ -1859,8 +1869,8 @@ public class ClientNET : MonoBehaviour
             }
 
             backData.result = true;
-            HNSingleton<PersonalInfo>.Instance.UserName = userData["nickname"].ToString();
-            HNSingleton<PersonalInfo>.Instance.Avatar = userData["headimgurl"].ToString();
+            if (userData.ContainsKey("nickname")) HNSingleton<PersonalInfo>.Instance.UserName = userData["nickname"].ToString();
+            if (userData.ContainsKey("headimgurl")) HNSingleton<PersonalInfo>.Instance.Avatar = userData["headimgurl"].ToString();
             if (requestDataCallback != null)
             {
                 requestDataCallback(backData);
@@ -1967,8 +1977,8 @@ public class ClientNET : MonoBehaviour
             else
             {
                 backData.result = true;
-                HNSingleton<PersonalInfo>.Instance.UserName = userData["nickname"].ToString();
-                HNSingleton<PersonalInfo>.Instance.Avatar = userData["headimgurl"].ToString();
+                if (userData.ContainsKey("nickname")) HNSingleton<PersonalInfo>.Instance.UserName = userData["nickname"].ToString();
+                if (userData.ContainsKey("headimgurl")) HNSingleton<PersonalInfo>.Instance.Avatar = userData["headimgurl"].ToString();
                 if (requestDataCallback != null)
                 {
                     requestDataCallback(backData);

@@ -47,6 +47,8 @@ internal class ATNativeCallbackListener : ATNativeAdListener
     {
         Loom.Instance().MainFunction(() =>
         {
+            // The failed load is over too, so the next LoadNative may start one.
+            NativeAd.IsLoad = false;
             if (loadNativeErroEvent != null)
                 loadNativeErroEvent();
         });

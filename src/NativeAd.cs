@@ -81,6 +81,8 @@ public static class NativeAd
             return;
         };
         isShow = true;
+        // In the editor an ad counts as ready before any LoadNative has set the listener.
+        if (callbackListener == null) ATNativeAd.Instance.setListener(callbackListener = new ATNativeCallbackListener());
         callbackListener.AddEvent(_event, erroEvent);
         Debug.Log("显示信息流");
         if (anyThinkNativeAdView == null)

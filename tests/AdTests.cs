@@ -73,12 +73,16 @@ public class AdTests : IDisposable
     }
 
     [Fact]
-    public void VideoNotReadyIsLoaded_ThenPlayed()
+    public void AfterFailedLoads_VideoNotReadyIsLoaded_ThenPlayed_AndTheNextNativeLoads()
     {
-        ATRewardedVideo.FailLoads = true;
+        ATRewardedVideo.FailLoads = ATNativeAd.FailLoads = true;
         Player p;
-        try { p = Menu(); } finally { ATRewardedVideo.FailLoads = false; }
+        try { p = Menu(); } finally { ATRewardedVideo.FailLoads = ATNativeAd.FailLoads = false; }
         Assert.False(RewardAd.IsRead());
+        Assert.False(NativeAd.IsRead());
+        ADManager.Instance.ShowBanner(); // not ready: starts a load
+        p.Wait(0.5f);
+        Assert.True(NativeAd.IsRead());
         p.Wait(2);
         int mark = log.ToString().Length;
         p.Tap("HealthBtn");

@@ -27,6 +27,7 @@ namespace AnyThinkAds.Api
     public interface ATNativeAdListener
     {
         void onAdLoaded(string placementId);
+        void onAdLoadFail(string placementId, string code, string message);
         void onAdImpressed(string placementId, ATCallbackInfo callbackInfo);
     }
 
@@ -107,6 +108,8 @@ namespace AnyThinkAds.Api
         public static readonly ATNativeAd Instance = new ATNativeAd();
         ATNativeAdListener listener;
         readonly HashSet<string> ready = new HashSet<string>();
+        // Set by tests: no fill, loads answer "load failed".
+        public static bool FailLoads;
         ATNativeAd() { EngineHost.Resetting += ready.Clear; }
 
         public void setListener(ATNativeAdListener listener) { Debug.Log("[AnyThink] ATNativeAd.setListener"); this.listener = listener; }
@@ -114,7 +117,12 @@ namespace AnyThinkAds.Api
         public void loadNativeAd(string placementId, Dictionary<string, object> extra)
         {
             Debug.Log("[AnyThink] ATNativeAd.loadNativeAd " + placementId);
-            AnyThinkAds.ATEvent.ATEventQueue.Later(() => { ready.Add(placementId); listener?.onAdLoaded(placementId); });
+            AnyThinkAds.ATEvent.ATEventQueue.Later(() =>
+            {
+                if (FailLoads) { listener?.onAdLoadFail(placementId, "4001", "no fill"); return; }
+                ready.Add(placementId);
+                listener?.onAdLoaded(placementId);
+            });
         }
 
         public bool hasAdReady(string placementId) => ready.Contains(placementId);

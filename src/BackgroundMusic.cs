@@ -7,11 +7,16 @@ public class BackgroundMusic : MonoBehaviour
     private AudioSource audioSources;
 
     /// <summary>
-    /// The newest instance becomes Instance and survives scene loads, so music carries across
-    /// scenes.
+    /// The first instance becomes Instance and survives scene loads, so music carries across
+    /// scenes; one that a scene load brings again is destroyed.
     /// </summary>
     void Awake()
     {
+        if (Instance != null && Instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         Instance = this;
         audioSources = GetComponent<AudioSource>();
         DontDestroyOnLoad(gameObject);

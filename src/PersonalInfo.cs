@@ -483,17 +483,15 @@ public class PersonalInfo : HNSingleton<PersonalInfo>
 
     public void GetGameVersion(string d) {
         Dictionary<string, object> data_1 = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(d);
-        // Replaced before parsing, so an early return leaves a new record with only the parts read
-        // so far.
+        // Replaced before parsing; an empty or null part is left null and the other parts are still
+        // read.
         curVersionData = new VersionData();
         foreach (var item in data_1) {
             if (item.Key == "PushVersion") {
-                if (string.IsNullOrEmpty(item.Value.ToString())) {
+                if (string.IsNullOrEmpty(item.Value?.ToString())) {
                     curVersionData.PushVersion = null;
                     UnityEngine.Debug.Log("PushVersion的数据为空");
-                    // Returning here skips every key that comes later in the dictionary, including
-                    // GameVersion.
-                    return;
+                    continue;
                 }
                 // Re-serialized so LitJson can walk the value as an array of objects.
                 JsonData json = JsonMapper.ToObject(Newtonsoft.Json.JsonConvert.SerializeObject(item.Value));
@@ -514,11 +512,10 @@ public class PersonalInfo : HNSingleton<PersonalInfo>
                     IsExamine = curVersionData.PushVersion.Find(x => int.Parse(x.Version) == LanberelPlugins.Social.getAppVersionCode()).Pushing == 0;
             }
             if (item.Key == "GameVersion") {
-                if (string.IsNullOrEmpty(item.Value.ToString())) {
+                if (string.IsNullOrEmpty(item.Value?.ToString())) {
                     curVersionData.GameVersion = null;
                     UnityEngine.Debug.Log("MiningVersion的数据为空");
-                    // Returning here skips any keys that come after GameVersion.
-                    return; 
+                    continue; 
                 }
                 // LitJson maps keys onto fields by name, so GameVersionData field names must match
                 // the JSON keys.

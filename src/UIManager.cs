@@ -460,9 +460,8 @@ public class UIManager : MonoBehaviour
         if (HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas != null && HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Count > 0)
         {
             // When the last offline day is more than 14 days back, the prize wheel saves are
-            // dropped. Otherwise they are dropped whenever the whole days since FirstLoginTime are
-            // a multiple of 14, which includes day 0. So on the first-login day they are cleared
-            // on every launch, and again on days 14, 28 and so on.
+            // dropped. Otherwise they are dropped at the first launch of a day whose whole days
+            // since FirstLoginTime are a multiple of 14: day 0, 14, 28 and so on.
             if ((TimeManager.GetNowTimeDayInt() - HNSingleton<PersonalInfo>.Instance.LastOfflineTime) > 14)
             {
                 HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Clear();
@@ -475,7 +474,7 @@ public class UIManager : MonoBehaviour
                 DateTime NowTime = System.DateTime.Now;
                 TimeSpan ts = NowTime.Subtract(FirstLoginTime); //计算两天日期之差。
 
-                if (ts.Days % 14 == 0)
+                if (ts.Days % 14 == 0 && HNSingleton<PersonalInfo>.Instance.LastOfflineTime != TimeManager.GetNowTimeDayInt())
                 {
                     HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Clear();
                     HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas = null;

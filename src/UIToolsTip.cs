@@ -194,7 +194,8 @@ public class UIToolsTip : MonoBehaviour
     /// Experience is held base64-encoded, so it is only changed through AddString, GetString and
     /// LessString. The threshold is the UpgradeCosts of the row whose Level matches the current
     /// level. At most one level-up is requested per call, and the cost is subtracted before the
-    /// server replies. The current level is sent, so the server is expected to raise it.
+    /// server replies and given back if it refuses. The current level is sent, so the server is
+    /// expected to raise it.
     /// </summary>
     public void AddPlayerExp(int exp)
     {
@@ -209,14 +210,19 @@ public class UIToolsTip : MonoBehaviour
         UpdateExpSild();
     }
     /// <summary>
-    /// Level text and bar are only refreshed on success. On failure the cost has already been
-    /// subtracted locally.
+    /// Level text and bar are refreshed on success. On failure the level is unchanged, so its cost,
+    /// subtracted in AddPlayerExp, is added back.
     /// </summary>
     void CallPlayerLevelUpBack(RequestCallBackData requestCallBack)
     {
         if (requestCallBack.result)
         {
             UpdateLevelText();
+            UpdateExpSild();
+        }
+        else
+        {
+            AddString(HNSingleton<PersonalInfo>.Instance.gameConfig.SystemLevelList.Find(d => d.Level == HNSingleton<PersonalInfo>.Instance.Level).UpgradeCosts, ref HNSingleton<PersonalInfo>.Instance.curExp);
             UpdateExpSild();
         }
     }
@@ -273,7 +279,7 @@ public class UIToolsTip : MonoBehaviour
                 yield return www.SendWebRequest();
                 if (www.error != null)
                 {
-                    _head.sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("UserIcon/UserIcon");
+                    _head.sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/UserIcon/UserIcon");
                     Debug.Log(www.error);
                 }
                 else
@@ -481,10 +487,11 @@ public class UIToolsTip : MonoBehaviour
     }
 
     /// <summary>
-    /// The event name comes from CurPanelType as last set, for example by ShowIntersitialAndNative.
+    /// Stores the panel type first, as ShowIntersitialAndNative does, for the event names.
     /// </summary>
     public void ShowIntersitial(PanelType type)
     {
+        HNSingleton<PersonalInfo>.Instance.CurPanelType = type;
         if (IsShowIntersitialAD())
         {
             Debug.Log("显示插屏");

@@ -121,8 +121,7 @@ public class HelperTests
         Player p = Harness.Start();
         ClientNET net = ClientNET.Instance;
 
-        net.RequestUpdateClientGameData("{\"Level\":3}", null);
-        p.Wait(0.3f);
+        Assert.True(Call(p, cb => net.RequestUpdateClientGameData("{\"Level\":3}", cb)).result);
         Assert.Equal("{\"Level\":3}", Call(p, net.RequestGetClientGameData).param);
         Assert.EndsWith("/img/qrcode.png", (string)Call(p, net.WXQRcodeRequest).param);
         Assert.Contains("排行榜每日、每周结算", Call(p, net.RequestGameBroadcast).param.ToString());
@@ -134,6 +133,13 @@ public class HelperTests
         RequestCallBackData again = Call(p, cb => net.RequestVedioSignin(code, "1", cb));
         Assert.False(again.result);
         Assert.Equal("签到失败，请先观看视频", again.msg);
+
+        // A version reply without a push list still gives the share entry that follows it.
+        foreach (string push in new[] { "\"\"", "null" })
+        {
+            HNSingleton<PersonalInfo>.Instance.GetGameVersion("{\"PushVersion\":" + push + ",\"GameVersion\":{\"share_url\":\"s\"}}");
+            Assert.Equal("s", HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url);
+        }
     }
 
     [Fact]

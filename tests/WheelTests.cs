@@ -129,6 +129,7 @@ public class WheelTests
         Assert.Equal(angle, Angle(p));
         Assert.Equal("剩余次数:0", Txt(p, "LotteryBtn/PromptText"));
         Assert.Equal(1, UIToolsTip.GetString(ref Info.LuckPrizeWheelCount));
+        Info.PrizeWheelSaveDatas[0].CurCount = 3;
 
         Assert.True(MenuDot(p));
         Assert.True(p.Tap("PrizeWheelPanel/Bg/CloseBtn"));
@@ -141,6 +142,7 @@ public class WheelTests
         p = Harness.Start(device, data, login: false);
         p.Wait(3);
         Assert.Equal(0, Spins);
+        Assert.Equal(3, Info.PrizeWheelSaveDatas[0].CurCount); // the first-login day keeps the shards
         Assert.False(MenuDot(p));
         Me.Modules["LoginTime"] = (TimeManager.GetNowTimeDayInt() - 1).ToString();
         p = Harness.Start(device, data, login: false);

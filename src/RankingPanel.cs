@@ -169,6 +169,7 @@ public class RankingPanel : MonoBehaviour
             {
                 Destroy(partentTra.GetChild(i).gameObject);
             }
+            rankingItems.Clear();
             return;
         }
 
@@ -180,6 +181,11 @@ public class RankingPanel : MonoBehaviour
             rankingItem.RankIndex = i + 1;
             tra.name = "Rank_" + rankingItem.RankIndex;
             rankingItems.Add(rankingItem);
+        }
+        for (int i = rankingItems.Count - 1; i >= HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList.Count; i--)
+        {
+            Destroy(rankingItems[i].gameObject);
+            rankingItems.RemoveAt(i);
         }
     }
     /// <summary>

@@ -267,7 +267,7 @@ public class RankTests : IDisposable
         Player p = Harness.Start(device, dataDir);
         HNSingleton<PersonalInfo>.Instance.curRankingDatas = new RankingData
         {
-            RankList = new List<RankingUserData> { new RankingUserData { Index = 0, Score = "1", UserId = "x", Name = "x" } },
+            RankList = new List<RankingUserData> { new RankingUserData { Index = 0, Score = "1", UserId = "x", Name = "x" }, new RankingUserData { Index = 1, Score = "0", UserId = "y", Name = "y" } },
             RankUser = new RankingUserData { Index = -1, Score = "0", UserId = HNSingleton<PersonalInfo>.Instance.UserID }
         };
         RankingPanel.Instance.Open();
@@ -275,5 +275,18 @@ public class RankTests : IDisposable
         Assert.True(p.Tap("RankingPanel/Bg/RewardBtn"));
         Assert.Equal("无法领取奖励，未达到奖励名次", Txt(p, "DialogAutoClose/Bg/ContentTxt"));
         Assert.False(HNSingleton<PersonalInfo>.Instance.rankDatas.RankingReward);
+
+        // Opened again with fewer rows, then none, then one: only the list's rows are kept and filled.
+        List<RankingUserData> list = HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList;
+        list.RemoveAt(1);
+        RankingPanel.Instance.Open();
+        p.Wait(0.1f);
+        Assert.Equal(1, p.Find("RankingPanel/Bg/Center/Viewport/Content").transform.childCount);
+        list.Clear();
+        RankingPanel.Instance.Open();
+        p.Wait(0.1f);
+        list.Add(new RankingUserData { Index = 0, Score = "2", UserId = "z", Name = "z" });
+        RankingPanel.Instance.Open();
+        Assert.Equal("分数:2", Txt(p, "RankingPanel/Bg/Center/Viewport/Content/Rank_1/PointTxt"));
     }
 }

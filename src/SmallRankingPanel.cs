@@ -213,8 +213,7 @@ public class SmallRankingPanel : MonoBehaviour
     {
         if (isOn)
         {
-            // curRankType is not changed here, so this only reloads if lastRantype differs from
-            // the current value.
+            curRankType = RankType.RankMonth;
             if (lastRantype != curRankType)
             {
                 lastRantype = curRankType;
@@ -410,6 +409,7 @@ public class SmallRankingPanel : MonoBehaviour
             {
                 Destroy(partentTra.GetChild(i).gameObject);
             }
+            rankingItems?.Clear();
             UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, "无排行榜数据");
             return;
         }
@@ -532,6 +532,7 @@ public class SmallRankingPanel : MonoBehaviour
                 }
                 break;
             case RankType.RankDay:
+            default:
                 var RankLastDay = HNSingleton<PersonalInfo>.Instance.historyRankAllDatas.RankDay[0];
                 if (RankLastDay.RankList.Find(g => g.UserId == RankLastDay.RankUser.UserId) != null && RankLastDay.RankList.Find(g => g.UserId == RankLastDay.RankUser.UserId).money != 0)
                 {

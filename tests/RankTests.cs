@@ -212,6 +212,14 @@ public class RankTests : IDisposable
         Assert.Equal("无排名", Txt(p, "SmallRankingPanel/Bg/MyRankingItem/RankTxt"));
         Assert.True(p.Tap("SmallRankingPanel/Bg/RewardBtn"));
         Assert.Equal("您没有达到奖励名次!", Txt(p, "DialogAutoClose/Bg/ContentTxt"));
+
+        // An empty week, then the month tab: the day list is shown again in fresh rows.
+        HNSingleton<PersonalInfo>.Instance.historyRankAllDatas.RankWeek[0].RankList.Clear();
+        Assert.True(p.Tap("SmallRankingPanel/Bg/Group/WeekToggle"));
+        p.Wait(0.1f);
+        Assert.Equal(0, p.Find("SmallRankingPanel/Bg/Center/Viewport/Content").transform.childCount);
+        Assert.True(p.Tap("SmallRankingPanel/Bg/Group/MonthToggle"));
+        Assert.Equal("分数:600", Txt(p, "SmallRankingPanel/Bg/Center/Viewport/Content/Rank_1/PointTxt"));
     }
 
     [Fact]

@@ -442,7 +442,7 @@ public class RankingPanel_New : MonoBehaviour
             case RankType.RankWeek:
                 // Tiers are matched by id, and the id equals the 1-based rank. The list rows index
                 // config by position instead, so config must be ordered by rank for both to agree.
-                if(HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.config.Find(t=> t.id == user.Index + 1)!=null)
+                if(HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas != null && HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.config.Find(t=> t.id == user.Index + 1)!=null)
                 {
                     // The weekly reward for the player uses the live CurrentPoolYuan and not the
                     // floored money value used for the list rows. The value is divided by 10 and
@@ -474,7 +474,7 @@ public class RankingPanel_New : MonoBehaviour
                 break;
             case RankType.RankDay:
 
-                if (HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config.Find(t => t.id == user.Index + 1) != null)
+                if (HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas != null && HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config.Find(t => t.id == user.Index + 1) != null)
                 {
                     int rankPoolMoney = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config.Find(t => t.id == user.Index + 1).money;
                     if (rankPoolMoney <= 0)
@@ -522,6 +522,7 @@ public class RankingPanel_New : MonoBehaviour
         gameObject.SetActive(true);
         transform.SetAsLastSibling();
         Find();
+        CurRankType = lastRantype = RankType.RankDay;
         UpdatePoolUI();
         LoadDayItem();
         UpdatePlayerUI();

@@ -117,6 +117,16 @@ public class RankTests : IDisposable
         Assert.True(On(p, bg + "DayCenter") && On(p, bg + "GoldBar") && On(p, bg + "RankPool") && On(p, bg + "TitleText2"));
         Assert.False(On(p, bg + "TitleText3"));
 
+        // All, then Week: the pool bar comes back for the week too (no toggle group here, so a
+        // toggle already on is tapped off first).
+        Assert.True(p.Tap(bg + "Group/AllToggle") && p.Tap(bg + "Group/AllToggle") && !On(p, bg + "GoldBar"));
+        Assert.True(p.Tap(bg + "Group/WeekToggle") && p.Tap(bg + "Group/WeekToggle") && On(p, bg + "GoldBar"));
+
+        // Closed on the week board, the panel opens again on the day board with the day's prizes.
+        Assert.True(p.Tap(bg + "CloseBtn"));
+        RankingPanel_New.Instance.Open();
+        Assert.Equal("0.5元", Txt(p, bg + "MyRankingItem/RewardTxt/MoneyTxt"));
+
         // The history button opens the past periods even with nothing to claim.
         Assert.True(p.Tap(bg + "OnceBtn"));
         p.Wait(0.5f);
@@ -124,6 +134,11 @@ public class RankTests : IDisposable
         Assert.True(p.Tap("LastRankPanel/Bg/CloseBtn"));
         Assert.True(p.Tap(bg + "CloseBtn"));
         Assert.False(On(p, "RankingPanel_New"));
+
+        // Opened before the pool has arrived: the player's row is set up, with no prize.
+        HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas = null;
+        RankingPanel_New.Instance.Open();
+        Assert.False(On(p, bg + "MyRankingItem/RewardTxt"));
     }
 
     [Fact]

@@ -456,7 +456,7 @@ public class PersonalInfo : HNSingleton<PersonalInfo>
         }
         data = "";
         GetJsonString(json, GameModular.Rank.ToString(), ref data);
-        // RankingPanel also saves the plain text "True" under Rank before its own data.
+        // A save from an older client may hold the plain text "True" under Rank.
         if (data.StartsWith("{")) {
             rankDatas = JsonConvert.DeserializeObject<RankData>(data);
         } else {

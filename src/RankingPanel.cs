@@ -120,7 +120,6 @@ public class RankingPanel : MonoBehaviour
     {
         List<int> RewardList = HNSingleton<PersonalInfo>.Instance.gameConfig.RankReward;
         RankingUserData user = HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankUser;
-        ClientNET.Instance.RequestSaveGameData(GameModular.Rank.ToString(), "True");
         if (user.Index == -1 || user.Index + 1 > RewardList.Count)
         {
             UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, "无法领取奖励，未达到奖励名次", null, "");
@@ -128,6 +127,7 @@ public class RankingPanel : MonoBehaviour
         }
         HNSingleton<PersonalInfo>.Instance.rankDatas.RankingReward = true;
         HNSingleton<PersonalInfo>.Instance.rankDatas.rewardTime = TimeManager.GetNowTimeDayInt();
+        ClientNET.Instance.RequestSaveGameData(GameModular.Rank.ToString(), JsonConvert.SerializeObject(HNSingleton<PersonalInfo>.Instance.rankDatas));
         RewardBtn.interactable = false;
         Dictionary<string, object> data = new Dictionary<string, object>();
         BuriedPointCtl.SendTackEvent("Ranking_Get", data);

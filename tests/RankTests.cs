@@ -298,6 +298,8 @@ public class RankTests : IDisposable
         Assert.True(p.Tap("RankingPanel/Bg/RewardBtn"));
         Assert.Equal("无法领取奖励，未达到奖励名次", Txt(p, "DialogAutoClose/Bg/ContentTxt"));
         Assert.False(HNSingleton<PersonalInfo>.Instance.rankDatas.RankingReward);
+        p.Wait(0.5f);
+        Assert.False(ServerSide.Me().Modules.ContainsKey("Rank"));
 
         // Opened again with fewer rows, then none, then one: only the list's rows are kept and filled.
         List<RankingUserData> list = HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList;

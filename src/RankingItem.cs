@@ -119,6 +119,7 @@ public class RankingItem : MonoBehaviour
         if (RankIndex <= 3)
         {
             RankIndexTxt.text = "";
+            HeadImg.gameObject.SetActive(true);
             HeadImg.sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite($"Texture/Ranking/HeadImage_{RankIndex}");
         }
         else
@@ -173,6 +174,7 @@ public class RankingItem : MonoBehaviour
         if (RankIndex <= 3)
         {
             RankIndexTxt.text = "";
+            HeadImg.gameObject.SetActive(true);
             HeadImg.sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite($"Texture/Ranking/HeadImage_{RankIndex}");
         }
         else

@@ -227,6 +227,7 @@ public class RankingPanel : MonoBehaviour
                 RedTxt.text = HNSingleton<PersonalInfo>.Instance.gameConfig.RankReward[user.Index].ToString();
             }
             //读取头像框
+            HeadImg.gameObject.SetActive(true);
             HeadImg.sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite($"Texture/Ranking/HeadImage_{user.Index + 1}");
         }
         else

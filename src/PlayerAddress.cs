@@ -93,15 +93,15 @@ public class PlayerAddress : MonoBehaviour
         // Empty stored values leave the field's current text as it is.
         if (!String.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.PhoneNum))
         {
-            shoujihaoInput.text = HNSingleton<PersonalInfo>.Instance.PhoneNum;
+            phoneNum = shoujihaoInput.text = HNSingleton<PersonalInfo>.Instance.PhoneNum;
         }
         if (!String.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.RealName))
         {
-            nameInput.text = HNSingleton<PersonalInfo>.Instance.RealName;
+            username = nameInput.text = HNSingleton<PersonalInfo>.Instance.RealName;
         }
         if (!String.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.Address))
         {
-            dizhiInput.text = HNSingleton<PersonalInfo>.Instance.Address;
+            address = dizhiInput.text = HNSingleton<PersonalInfo>.Instance.Address;
         }
     }
     private void Close()

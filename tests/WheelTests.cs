@@ -175,7 +175,8 @@ public class WheelTests
     [Fact]
     public void RulesOpenAndClose_AnAddressNeedsAnElevenDigitPhone_AndIsSavedOnClose()
     {
-        Player p = Harness.Start();
+        string device = "addr-" + Guid.NewGuid().ToString("N");
+        Player p = Harness.Start(device);
         Assert.True(p.Tap("LucktWheelBtn"));
         p.Wait(0.5f);
         Assert.True(p.Tap("RuleBtn"));
@@ -203,6 +204,17 @@ public class WheelTests
         p.Wait(0.5f);
         ClientGameData saved = DataManipulation.LoadString(Me.Content);
         Assert.Equal(("13800138000", "张三", "北京市海淀区"), (saved.PhoneNum, saved.RealName, saved.Address));
+
+        // Reopened after a restart, the stored phone and address stay when only the name is edited.
+        p = Harness.Start(device);
+        Assert.True(p.Tap("LucktWheelBtn"));
+        p.Wait(0.5f);
+        Assert.True(p.Tap("AddressTxt/Btn"));
+        Assert.True(p.Type("ShouHuo/InputField", "李四"));
+        Assert.True(p.Tap("PlayerAddress/Bg/ConfirmBtn"));
+        p.Wait(0.1f);
+        Assert.Equal("保存成功", Dialog(p));
+        Assert.Equal(("13800138000", "李四", "北京市海淀区"), (Info.PhoneNum, Info.RealName, Info.Address));
     }
 
     [Fact]

@@ -30,7 +30,7 @@ public class WithdrawBtn : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks what the button shows from its group: any type-3 entry means unlimited (Count -1);
+    /// Picks what the button shows from its group: an open type-3 entry means unlimited (Count -1);
     /// otherwise Count is the number of status-1 entries, and with none the first entry is shown
     /// with Count 0.
     /// </summary>
@@ -38,7 +38,7 @@ public class WithdrawBtn : MonoBehaviour
     {
         {
             List<WithdrawRedBtnData> RedBtnDatas = RedListConfigData.data;
-            if (RedBtnDatas.Find(i => i.type == 3) != null)
+            if (RedBtnDatas.Find(i => i.type == 3 && i.status == 1) != null)
             {
                 Id = RedBtnDatas.Find(g => g.status == 1).id;
                 Money = RedBtnDatas.Find(g => g.status == 1).money;
@@ -69,7 +69,8 @@ public class WithdrawBtn : MonoBehaviour
             {
                 Id = RedBtnDatas[0].id;
                 Money = RedBtnDatas[0].money;
-                PrerequisitesId = RedBtnDatas[0].id;
+                Status = RedBtnDatas[0].status == 1;
+                PrerequisitesId = RedBtnDatas[0].prerequisites_id;
                 NoCountTxt.transform.parent.gameObject.SetActive(false);
                 PromptCountTxt.transform.parent.gameObject.SetActive(true);
                 PromptCountTxt.text = "剩余0次";

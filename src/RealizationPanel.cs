@@ -143,6 +143,10 @@ public class RealizationPanel : MonoBehaviour
     {
         // 更新所持广告币
         ADNumTxt.text = HNSingleton<PersonalInfo>.Instance.AdNum.ToString();
+        if (CurSelectWithdrawRedBtnData == null)
+        {
+            return;
+        }
         Debug.Log("ImmediatelyADBtnTxt+" + ImmediatelyADBtnTxt);
         Debug.Log("CurSelectWithdrawRedBtnData+" + CurSelectWithdrawRedBtnData);
         Debug.Log("CurSelectWithdrawRedBtnData+" + CurSelectWithdrawRedBtnData.id);
@@ -165,6 +169,7 @@ public class RealizationPanel : MonoBehaviour
            if(!GetPrerequisitesIdStatus(buttonListdata[i].prerequisites_id))
             {
                 CurSelectWithdrawRedBtnData = buttonListdata[i];
+                break;
             }
            else
             {
@@ -262,6 +267,11 @@ public class RealizationPanel : MonoBehaviour
         }
         LastOnClickTime = TimeManager.GetNowTimeInt();
 
+        if (CurSelectWithdrawRedBtnData == null)
+        {
+            UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, "无可提现");
+            return;
+        }
         if (string.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.Unionid))
         {
             UIToolsTip.Instance.WXAuthorizeClose += WXAuthorizeClose;
@@ -329,7 +339,7 @@ public class RealizationPanel : MonoBehaviour
             ClientNET.Instance.RequestWXOrderInquiry(HNSingleton<PersonalInfo>.Instance.PersonCenterUserInfos.orderID, CallWXOrderInquiryBack);
             yield return new WaitForSeconds(0.3f);
         }
-        if (index >= 10)
+        if (state)
         {
             ClientNET.Instance.GetWithdrawalAmountList(CallWithdrawalAmountList);
             UpdateGoldTxt();
@@ -345,7 +355,10 @@ public class RealizationPanel : MonoBehaviour
     /// <summary> 查询订单返回 </summary>
     private void CallWXOrderInquiryBack(RequestCallBackData requestCallBackData)
     {
-
+        if (!state)
+        {
+            return;
+        }
         if (requestCallBackData.result)
         {
             if (HNSingleton<PersonalInfo>.Instance.WXOrdinaryPaymentDatas.payStatus == 3)

@@ -52,6 +52,14 @@ public class WithdrawTests
         Tier(p, 1).GetComponent<Button>().onClick.Invoke();
         p.Wait(0.1f);
         Assert.Equal("请先提现0.3元", Dialog(p));
+
+        // Of a group's open tiers the first whose prerequisite is met is chosen, here both rest on the 0.3元 tier.
+        Me.UsedTiers.Add(1);
+        ClientNET.Instance.GetWithdrawalAmountList(null);
+        p.Wait(0.5f);
+        Info.WithdrawRedDatas.config[1].data[1].prerequisites_id = 1;
+        RealizationPanel.Instance.Open();
+        Assert.Equal("需签到<color=#FF0000>2</color>次，已签到0/2次", Txt(p, "Bottom/bottom/Condition1"));
     }
 
     [Fact]
@@ -96,6 +104,14 @@ public class WithdrawTests
         Me.VideoCoins = 10;
         Me.Red = 60000;
         Info.RedBagCount = 600;
+        // With no tier open nothing is chosen: the screen opens and a withdrawal says so.
+        ClientNET.Instance.GetWithdrawalAmountList(null);
+        p.Wait(0.5f);
+        Info.WithdrawRedDatas.config.ForEach(g => g.data.ForEach(t => t.status = 0));
+        RealizationPanel.Instance.Open();
+        TapSlow(p, "ImmediatelyBtn");
+        Assert.Equal("无可提现", Dialog(p));
+        p.Wait(2);
         Assert.True(p.Tap("WithdrawRedBtn"));
         p.Wait(0.5f);
         Assert.Equal("≈0.06元", Txt(p, "GoldTxt"));

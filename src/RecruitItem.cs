@@ -71,10 +71,10 @@ public class RecruitItem : MonoBehaviour
 		{
 			PropIcon.sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/PrizeWheel/type_1");
 		}
-		// An empty group_invite_done means no completed invite yet, so only the share button is
+		// A missing or empty group_invite_done means no completed invite yet, so only the share button is
 		// shown. Only the first entry's status is read, and a status of 0 leaves the claim button
 		// visible but disabled.
-		if (recruitData.group_invite_done.Count < 1)
+		if (recruitData.group_invite_done == null || recruitData.group_invite_done.Count < 1)
 		{
 			RecruitBtn.gameObject.SetActive(value: true);
 			RecruitBtn.onClick.AddListener(OnClickRecruit);

@@ -57,6 +57,13 @@ public class InviteTests
         Assert.True(p.Tap("InviteBtn"));
         p.Wait(1);
         Assert.False(p.Find("RecruitItem/ReceiveBtn").GetComponent<Button>().interactable);
+
+        // A row whose done list never came offers the share button, and the rows after it are built.
+        HNSingleton<PersonalInfo>.Instance.RecruitDatas[0].group_invite_done = null;
+        RecruitPanel.Instance.Open();
+        p.Wait(0.1f);
+        Assert.Equal(3, content.childCount);
+        Assert.True(Shown(Row(content, 0), "RecruitBtn") && !Shown(Row(content, 0), "ReceiveBtn"));
     }
 
     [Fact]

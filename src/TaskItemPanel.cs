@@ -46,6 +46,7 @@ public class TaskItemPanel : MonoBehaviour {
     /// the button and progress text keep their prefab state.
     /// </summary>
     public void UpdateTask(DailyNewPlayerDayTask d) {
+        this.ReceiveBtn.onClick.RemoveAllListeners();
         this.TaskTargetTxt.text = d.RewardNote;
         DailyNewPlayerDayTaskSave dayTaskSave = GetDayTaskSave(d.Day, d.Id);
         Dictionary<string, object> dayDic = new Dictionary<string, object>();

@@ -62,6 +62,8 @@ public class TaskTests
         Assert.Equal("(1/1)", Progress(p, 1));
         Assert.Equal("领取", ClaimText(p, 1));
 
+        // Refreshed once more, the row still claims its reward once.
+        Row(p, 1).GetComponent<TaskItemPanel>().UpdateTask(Info.gameConfig.DailyNewPlayerDayTaskList[0][1]);
         Claim(p, 1).onClick.Invoke();
         p.Wait(0.5f);
         Assert.Equal("已领取", ClaimText(p, 1));

@@ -89,6 +89,7 @@ public class TaskItemPanel : MonoBehaviour {
                         else
                         {
                             this.ReceiveBtn.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text = "前往";
+                            this.ReceiveBtn.onClick.AddListener(GoToHall);
                             this.ReceiveBtn.GetComponent<UnityEngine.UI.Image>().sprite = ResourceLoader.Instance.LoadSprite("Texture/Task/ReceiveBtn_1");
                         }
                         break;
@@ -118,6 +119,7 @@ public class TaskItemPanel : MonoBehaviour {
                         else
                         {
                             this.ReceiveBtn.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text = "前往";
+                            this.ReceiveBtn.onClick.AddListener(GoToHall);
                             this.ReceiveBtn.GetComponent<UnityEngine.UI.Image>().sprite = ResourceLoader.Instance.LoadSprite("Texture/Task/ReceiveBtn_1");
                         }
                         break;

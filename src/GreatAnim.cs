@@ -142,7 +142,7 @@ public class GreatAnim : MonoBehaviour
         {
             for (int i = 0; i < ContinuousPartent.childCount; i++)
             {
-                ContinuousPartent.GetChild(i).GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/Red_" + str[i]);
+                ContinuousPartent.GetChild(i).GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/B_" + str[i]);
             }
             for (int i = ContinuousPartent.childCount; i < str.Length; i++)
             {
@@ -193,11 +193,12 @@ public class GreatAnim : MonoBehaviour
             if(CurMultiTime <= 0)
             {
                 StartMultiTime = false;
-                // The showing flag clears only after the 0.3-second shrink finishes.
+                // The showing flag clears as the 0.3-second shrink starts, so a number shown during
+                // it pops in again; the shrink then hides the overlay only if none was.
+                isShowMultiRow = false;
                 multi_RowTra.DOScale(Vector3.zero, 0.3f).OnComplete(() =>
                 {
-                    multi_RowTra.gameObject.SetActive(false);
-                    isShowMultiRow = false;
+                    multi_RowTra.gameObject.SetActive(isShowMultiRow);
                 });
             }
         }
@@ -207,10 +208,10 @@ public class GreatAnim : MonoBehaviour
             if(CurContinuousTime <= 0)
             {
                 startContinuous = false;
+                isShowContinuous = false;
                 continuousTra.DOScale(Vector3.zero, 0.3f).OnComplete(() =>
                 {
-                    continuousTra.gameObject.SetActive(false);
-                    isShowContinuous = false;
+                    continuousTra.gameObject.SetActive(isShowContinuous);
                 });
             }
         }

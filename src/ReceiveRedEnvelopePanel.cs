@@ -188,5 +188,9 @@ public class ReceiveRedEnvelopePanel : MonoBehaviour
             ADManager.Instance.CleanNativeView();
             this.gameObject.SetActive(false);
         }
+        else
+        {
+            UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, request.msg);
+        }
     }
 }

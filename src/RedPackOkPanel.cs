@@ -211,5 +211,9 @@ public class RedPackOkPanel : MonoBehaviour
 			ADManager.Instance.CleanNativeView();
 			base.gameObject.SetActive(value: false);
 		}
+		else
+		{
+			UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, request.msg);
+		}
 	}
 }

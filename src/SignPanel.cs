@@ -396,6 +396,10 @@ public class SignPanel : MonoBehaviour
             UIManager.Instance.UpdateBagRedText();
             CallClickSingBtnBack();
         }
+        else
+        {
+            UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, request.msg, null, "");
+        }
     }
     /// <summary>
     ///观看视频签到成功

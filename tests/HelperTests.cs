@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Scene components, helpers, and the ClientNET calls no screen makes (issue 16).
+// Scene components, helpers, and the ClientNET calls no screen makes.
 public class HelperTests
 {
     /// <summary>What the action writes to the console (Debug.Log).</summary>

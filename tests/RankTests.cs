@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Leaderboards, past ranks and their prizes (issue 11). Each test plays on its own days of 2001, so the
+// Leaderboards, past ranks and their prizes. Each test plays on its own days of 2001, so the
 // shared server's day and week boards hold only its own scores.
 public class RankTests : IDisposable
 {
@@ -112,7 +112,7 @@ public class RankTests : IDisposable
         Assert.True(p.Tap(bg + "Group/MonthToggle"));
         Assert.True(On(p, bg + "TotalCenter"));
 
-        // Back to Day: the pool bar and texts come back (they stayed hidden before the mend).
+        // Back to Day: the pool bar and texts come back.
         Assert.True(p.Tap(bg + "Group/DayToggle"));
         Assert.True(On(p, bg + "DayCenter") && On(p, bg + "GoldBar") && On(p, bg + "RankPool") && On(p, bg + "TitleText2"));
         Assert.False(On(p, bg + "TitleText3"));

@@ -21,8 +21,6 @@ public class ClientNET : MonoBehaviour
 
     public static ClientNET Instance;
 
-    UnityWebRequest web;
-
     string CheckVersionUrl = "https://api.game.example/api/games_version";//检测版本
 
     string WXLoginURL = DoMainName + "/api/wxApp/wxRegisterS";//微信登录

@@ -1238,8 +1238,8 @@ public class ClientNET : MonoBehaviour
         Stopwatch sw = new Stopwatch();
         sw.Start();
         UnityWebRequest www = UnityWebRequest.Get(CloudConfigURL + "?t=" + TimeManager.GetNowTimeInt());
-        t = 0;
-        b = true;
+        cloudConfigSeconds = 0;
+        cloudConfigLoading = true;
         // Request and wait for the desired page.
         yield return www.SendWebRequest();
         sw.Stop();
@@ -1263,7 +1263,7 @@ public class ClientNET : MonoBehaviour
                 HNSingleton<PersonalInfo>.Instance.AddSystemLevelData(systemLevelDatas);
             }
 
-            b = false;
+            cloudConfigLoading = false;
 
             BroadcastPanel.Instance.SetData();
         }
@@ -1280,8 +1280,8 @@ public class ClientNET : MonoBehaviour
         Stopwatch sw = new Stopwatch();
         sw.Start();
         UnityWebRequest web = UnityWebRequest.Get(GamesModuleInitURL + "?t=" + TimeManager.GetNowTimeInt());
-        startTime = true;
-        time = 0;
+        moduleInitLoading = true;
+        moduleInitSeconds = 0;
         yield return web.SendWebRequest();
         sw.Stop();
         if (web.error != null)
@@ -1335,7 +1335,7 @@ public class ClientNET : MonoBehaviour
                 List<int> rankRewradDatas = JsonConvert.DeserializeObject<List<int>>(JsonConvert.SerializeObject(data["RankReward"]));
                 HNSingleton<PersonalInfo>.Instance.AddRankReward(rankRewradDatas);
             }
-            startTime = false;
+            moduleInitLoading = false;
         }
     }
     /// <summary>
@@ -1454,8 +1454,8 @@ public class ClientNET : MonoBehaviour
         }
     }
 
-    bool startTime;
-    float time;
+    bool moduleInitLoading;
+    float moduleInitSeconds;
     public void GetLoginRequest(string openid, RequestDataCallback requestDataCallback)
     {
         StartCoroutine(CallLoginBack(openid, requestDataCallback));
@@ -2920,17 +2920,17 @@ public class ClientNET : MonoBehaviour
         return JsonConvert.SerializeObject(list);
     }
 
-    bool b;
-    float t;
+    bool cloudConfigLoading;
+    float cloudConfigSeconds;
     void Update()
     {
-        if (startTime)
+        if (moduleInitLoading)
         {
-            time += Time.deltaTime;
+            moduleInitSeconds += Time.deltaTime;
         }
-        if (b)
+        if (cloudConfigLoading)
         {
-            t += Time.deltaTime;
+            cloudConfigSeconds += Time.deltaTime;
         }
     }
 

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using System.Diagnostics;
 using LitJson;
 using Debug = UnityEngine.Debug;
 
@@ -1235,14 +1234,11 @@ public class ClientNET : MonoBehaviour
     }
     IEnumerator CallCloudConfigBack()
     {
-        Stopwatch sw = new Stopwatch();
-        sw.Start();
         UnityWebRequest www = UnityWebRequest.Get(CloudConfigURL + "?t=" + TimeManager.GetNowTimeInt());
         cloudConfigSeconds = 0;
         cloudConfigLoading = true;
         // Request and wait for the desired page.
         yield return www.SendWebRequest();
-        sw.Stop();
         if (www.error != null)
         {
             Debug.Log(www.error);
@@ -1277,13 +1273,10 @@ public class ClientNET : MonoBehaviour
     }
     IEnumerator CallGamesModuleInitBack()
     {
-        Stopwatch sw = new Stopwatch();
-        sw.Start();
         UnityWebRequest web = UnityWebRequest.Get(GamesModuleInitURL + "?t=" + TimeManager.GetNowTimeInt());
         moduleInitLoading = true;
         moduleInitSeconds = 0;
         yield return web.SendWebRequest();
-        sw.Stop();
         if (web.error != null)
         {
             UnityEngine.Debug.LogError(web.error);

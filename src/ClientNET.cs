@@ -361,8 +361,7 @@ public class ClientNET : MonoBehaviour
             if (status.ToLower() == "true")
             {
                 backData.result = true;
-                string RecruitData = JsonConvert.SerializeObject(data["data"]);
-                HNSingleton<PersonalInfo>.Instance.RecruitDatas = JsonConvert.DeserializeObject<List<RecruitData>>(RecruitData);
+                HNSingleton<PersonalInfo>.Instance.RecruitDatas = JsonConvert.DeserializeObject<List<RecruitData>>(JsonConvert.SerializeObject(data["data"]));
                 if (requestConfigCallBack != null)
                 {
                     requestConfigCallBack(backData);
@@ -1009,9 +1008,9 @@ public class ClientNET : MonoBehaviour
             if (status.ToLower() == "true")
             {
                 backData.result = true;
-                Dictionary<string, object> ddata = deserializeToDictionary(JsonConvert.SerializeObject(data["data"]));
-                Debug.Log(" 激励视频播放完毕请求验证" + int.Parse(ddata["isVideoCurrency"].ToString()));
-                if (int.Parse(ddata["isVideoCurrency"].ToString()) == 0)
+                Dictionary<string, object> checkData = deserializeToDictionary(JsonConvert.SerializeObject(data["data"]));
+                Debug.Log(" 激励视频播放完毕请求验证" + int.Parse(checkData["isVideoCurrency"].ToString()));
+                if (int.Parse(checkData["isVideoCurrency"].ToString()) == 0)
                 {
                     Loom.Instance().MainFunction(()=> {
                         UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, "今日视频币获取已达上限");
@@ -1660,10 +1659,10 @@ public class ClientNET : MonoBehaviour
             UnityEngine.Debug.Log("2222222");
             string retString = www.downloadHandler.text;
             Debug.Log("PostLoginWXLogin" + retString);
-            Dictionary<string, object> resUlt = deserializeToDictionary(retString);
-            if (resUlt.ContainsKey("status") && resUlt["status"].ToString().ToLower() == "success" && resUlt.ContainsKey("token"))
+            Dictionary<string, object> reply = deserializeToDictionary(retString);
+            if (reply.ContainsKey("status") && reply["status"].ToString().ToLower() == "success" && reply.ContainsKey("token"))
             {
-                token = resUlt["token"].ToString();
+                token = reply["token"].ToString();
                 backData.result = true;
                 if (requestDataCallback != null)
                 {
@@ -1674,9 +1673,9 @@ public class ClientNET : MonoBehaviour
             else
             {
                 backData.result = false;
-                if (resUlt.ContainsKey("message"))
+                if (reply.ContainsKey("message"))
                 {
-                    backData.msg = resUlt["message"].ToString();
+                    backData.msg = reply["message"].ToString();
                 }
                 if (requestDataCallback != null)
                 {
@@ -1726,11 +1725,11 @@ public class ClientNET : MonoBehaviour
         {
             string retString = www.downloadHandler.text;
             Debug.Log("PostWXLoginState" + retString);
-            Dictionary<string, object> resUlt = deserializeToDictionary(retString);
-            if (resUlt.ContainsKey("code"))
+            Dictionary<string, object> reply = deserializeToDictionary(retString);
+            if (reply.ContainsKey("code"))
             {
                 backData.result = true;
-                backData.code = resUlt["code"].ToString();
+                backData.code = reply["code"].ToString();
             }
             else
             {
@@ -2718,8 +2717,8 @@ public class ClientNET : MonoBehaviour
             {
                 backData.result = true;
                 Debug.Log("CallRankPoolBack:" + result);
-                Dictionary<string, object> data1 = deserializeToDictionary(JsonConvert.SerializeObject(data["data"]));
-                backData.param = data1["orderID"];
+                Dictionary<string, object> orderData = deserializeToDictionary(JsonConvert.SerializeObject(data["data"]));
+                backData.param = orderData["orderID"];
                 backData.msg = data["msg"].ToString();
                 if (requestConfigCallBack != null)
                 {
@@ -2877,7 +2876,7 @@ public class ClientNET : MonoBehaviour
             return null;
         }
         Dictionary<string, object> values = JsonConvert.DeserializeObject<Dictionary<string, object>>(jo);
-        Dictionary<string, object> values2 = new Dictionary<string, object>();
+        Dictionary<string, object> result = new Dictionary<string, object>();
         foreach (KeyValuePair<string, object> d in values)
         {
             if (d.Value != null)
@@ -2885,23 +2884,23 @@ public class ClientNET : MonoBehaviour
                 // 如果内部还是对象的话，继续拆
                 if (d.Value.GetType().FullName.Contains("Newtonsoft.Json.Linq.JObject"))
                 {
-                    values2.Add(d.Key, (deserializeToDictionary(d.Value.ToString())));
+                    result.Add(d.Key, (deserializeToDictionary(d.Value.ToString())));
                 }
                 else
                 {
-                    values2.Add(d.Key, d.Value);
+                    result.Add(d.Key, d.Value);
                 }
             }
             else {
-                values2.Add(d.Key,"");
+                result.Add(d.Key,"");
             }
         }
 
-        return values2;
+        return result;
     }
-    private static string JosnToList(string tmp)
+    private static string JosnToList(string json)
     {
-        Dictionary<string, object> values = JsonConvert.DeserializeObject<Dictionary<string, object>>(tmp);
+        Dictionary<string, object> values = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
         List<object> list = new List<object>();
         foreach (KeyValuePair<string, object> d in values)
         {

@@ -1432,7 +1432,7 @@ public class ClientNET : MonoBehaviour
                 }
                 else
                 {
-                    callBackData.param = resData["data"]; ;
+                    callBackData.param = resData["data"];
                 }
             }
             else
@@ -2884,7 +2884,7 @@ public class ClientNET : MonoBehaviour
                 // 如果内部还是对象的话，继续拆
                 if (d.Value.GetType().FullName.Contains("Newtonsoft.Json.Linq.JObject"))
                 {
-                    result.Add(d.Key, (deserializeToDictionary(d.Value.ToString())));
+                    result.Add(d.Key, deserializeToDictionary(d.Value.ToString()));
                 }
                 else
                 {

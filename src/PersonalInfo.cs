@@ -482,11 +482,11 @@ public class PersonalInfo : HNSingleton<PersonalInfo>
     }
 
     public void GetGameVersion(string d) {
-        Dictionary<string, object> data_1 = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(d);
+        Dictionary<string, object> parts = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(d);
         // Replaced before parsing; an empty or null part is left null and the other parts are still
         // read.
         curVersionData = new VersionData();
-        foreach (var item in data_1) {
+        foreach (var item in parts) {
             if (item.Key == "PushVersion") {
                 if (string.IsNullOrEmpty(item.Value?.ToString())) {
                     curVersionData.PushVersion = null;
@@ -496,12 +496,12 @@ public class PersonalInfo : HNSingleton<PersonalInfo>
                 // Re-serialized so LitJson can walk the value as an array of objects.
                 JsonData json = JsonMapper.ToObject(Newtonsoft.Json.JsonConvert.SerializeObject(item.Value));
                 curVersionData.PushVersion = new List<PushVersionData>();
-                foreach (JsonData item2 in json) {
+                foreach (JsonData entry in json) {
                     PushVersionData pushVersionData = new PushVersionData();
-                    GetJsonString(item2, "Version", ref pushVersionData.Version);
-                    GetJsonString(item2, "Platform", ref pushVersionData.Platform);
-                    GetJsonInt(item2, "Pushing", ref pushVersionData.Pushing);
-                    GetJsonInt(item2, "Method", ref pushVersionData.Method);
+                    GetJsonString(entry, "Version", ref pushVersionData.Version);
+                    GetJsonString(entry, "Platform", ref pushVersionData.Platform);
+                    GetJsonInt(entry, "Pushing", ref pushVersionData.Pushing);
+                    GetJsonInt(entry, "Method", ref pushVersionData.Method);
                     curVersionData.PushVersion.Add(pushVersionData);
                 }
                 // The installed version code is compared to each Version as an integer. For

@@ -174,8 +174,8 @@ public class UIManager : MonoBehaviour
         AddGroupBtn = transform.Find("AddGroupBtn").GetComponent<Button>();
         AddGroupBtn.onClick.AddListener(AddGroupBtnListener);
 
-        RankBtn_1 = transform.Find("SmallRank/Button").GetComponent<Button>();
-        RankBtn_1.onClick.AddListener(OnClickRankBtn);
+        SmallRankOpenBtn = transform.Find("SmallRank/Button").GetComponent<Button>();
+        SmallRankOpenBtn.onClick.AddListener(OnClickRankBtn);
 
         LastRanBtn = transform.Find("SmallRankBtn").GetComponent<Button>();
         LastRanBtn.onClick.AddListener(OnClickLastRank);
@@ -206,7 +206,7 @@ public class UIManager : MonoBehaviour
             InviteBtn.gameObject.SetActive(false);
             CDPackBtn.gameObject.SetActive(false);
             RankBtn.gameObject.SetActive(false);
-            RankBtn_1.gameObject.SetActive(false);
+            SmallRankOpenBtn.gameObject.SetActive(false);
             AddGroupBtn.gameObject.SetActive(false);
             LastRanBtn.gameObject.SetActive(false);
             transform.Find("SmallRank")?.gameObject.SetActive(false);
@@ -239,7 +239,7 @@ public class UIManager : MonoBehaviour
     }
     [SerializeField]
     List<Transform> SmallRankItems;
-    Button RankBtn_1;
+    Button SmallRankOpenBtn;
     public void UpdateSmallRank()
     {
         if (SmallRankItems != null)
@@ -268,15 +268,15 @@ public class UIManager : MonoBehaviour
                         redBg.gameObject.SetActive(true);
                         Text moneyText = redBg.Find("MoneyText").GetComponent<Text>();
 
-                        float money = 0;
+                        float prize = 0;
                         if (HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config.Count > i)
                         {
                             // Prize amounts in config are in hundredths. A value of 150 is shown
                             // as 1.50.
-                            money = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config[i].money * 0.01f;
+                            prize = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config[i].money * 0.01f;
                         }
-                        moneyText.text = money.ToString("0.00");
-                        if (money == 0)
+                        moneyText.text = prize.ToString("0.00");
+                        if (prize == 0)
                         {
                             redBg.gameObject.SetActive(false);
                             infoBg.localPosition = new Vector3(50, 11, 0);
@@ -331,11 +331,10 @@ public class UIManager : MonoBehaviour
 
         if (ExpBar != null)
         {
-            float exp;
-            exp = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemLevelList.Find(data => data.Level == HNSingleton<PersonalInfo>.Instance.Level)?.UpgradeCosts ?? 0;
+            float upgradeCosts = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemLevelList.Find(data => data.Level == HNSingleton<PersonalInfo>.Instance.Level)?.UpgradeCosts ?? 0;
             // Example: curExp 30 with UpgradeCosts 120 gives a fill of 0.25. When the level has no
-            // entry, exp falls back to 0, and float division by 0 does not throw.
-            ExpBar.fillAmount = UIToolsTip.GetString(ref HNSingleton<PersonalInfo>.Instance.curExp) / exp;
+            // entry, upgradeCosts falls back to 0, and float division by 0 does not throw.
+            ExpBar.fillAmount = UIToolsTip.GetString(ref HNSingleton<PersonalInfo>.Instance.curExp) / upgradeCosts;
         }
         if (PlayerIcon != null)
         {
@@ -489,29 +488,29 @@ public class UIManager : MonoBehaviour
         if (HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas == null || HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Count < 1)
         {
             HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas = new List<PrizeWheelSaveData>();
-            PrizeWheelSaveData persaveDraw2 = new PrizeWheelSaveData();
-            persaveDraw2.id = 2;
-            persaveDraw2.CurCount = 0;
-            persaveDraw2.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == persaveDraw2.id).num;
-            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(persaveDraw2);
+            PrizeWheelSaveData wheelSave2 = new PrizeWheelSaveData();
+            wheelSave2.id = 2;
+            wheelSave2.CurCount = 0;
+            wheelSave2.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == wheelSave2.id).num;
+            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(wheelSave2);
 
-            PrizeWheelSaveData persaveDraw3 = new PrizeWheelSaveData();
-            persaveDraw3.id = 3;
-            persaveDraw3.CurCount = 0;
-            persaveDraw3.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == persaveDraw3.id).num;
-            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(persaveDraw3);
+            PrizeWheelSaveData wheelSave3 = new PrizeWheelSaveData();
+            wheelSave3.id = 3;
+            wheelSave3.CurCount = 0;
+            wheelSave3.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == wheelSave3.id).num;
+            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(wheelSave3);
 
-            PrizeWheelSaveData persaveDraw6 = new PrizeWheelSaveData();
-            persaveDraw6.id = 6;
-            persaveDraw6.CurCount = 0;
-            persaveDraw6.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == persaveDraw6.id).num;
-            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(persaveDraw6);
+            PrizeWheelSaveData wheelSave6 = new PrizeWheelSaveData();
+            wheelSave6.id = 6;
+            wheelSave6.CurCount = 0;
+            wheelSave6.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == wheelSave6.id).num;
+            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(wheelSave6);
 
-            PrizeWheelSaveData persaveDraw7 = new PrizeWheelSaveData();
-            persaveDraw7.id = 7;
-            persaveDraw7.CurCount = 0;
-            persaveDraw7.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == persaveDraw7.id).num;
-            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(persaveDraw7);
+            PrizeWheelSaveData wheelSave7 = new PrizeWheelSaveData();
+            wheelSave7.id = 7;
+            wheelSave7.CurCount = 0;
+            wheelSave7.MaxCount = HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Find(d => d.id == wheelSave7.id).num;
+            HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Add(wheelSave7);
         }
 
 
@@ -823,14 +822,14 @@ public class UIManager : MonoBehaviour
     public void LoadGamePlay()
     {
 
-        GameObject temp = HNSingleton<ResourceLoader>.Instance.Load("UIScreens/GamePlay", GameController.instance?.UICanvas.transform);
-        temp.transform.localScale = Vector3.one;
-        temp.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-        temp.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+        GameObject gamePlay = HNSingleton<ResourceLoader>.Instance.Load("UIScreens/GamePlay", GameController.instance?.UICanvas.transform);
+        gamePlay.transform.localScale = Vector3.one;
+        gamePlay.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+        gamePlay.GetComponent<RectTransform>().offsetMax = Vector2.zero;
         // Placed first among its siblings so it draws behind the other UI under the same canvas.
         // The zero offsets stretch it to fill the parent.
-        temp.transform.SetAsFirstSibling();
-        temp.AddComponent<GamePlay>();
+        gamePlay.transform.SetAsFirstSibling();
+        gamePlay.AddComponent<GamePlay>();
     }
 
 

@@ -16,7 +16,6 @@ public class UIManager : MonoBehaviour
     public Transform GoldImg;
     Button InviteBtn;
     Button StartGameBtn;
-    Transform Bg;
 
     Text BagRedText;
     Image PlayerIcon;
@@ -745,7 +744,7 @@ public class UIManager : MonoBehaviour
             lastOnClickTime = TimeManager.GetNowTimeInt();
         }
 
-        ClientNET.Instance.RequestUserRankingList((RequestCallBackData callBackData) => {
+        ClientNET.Instance.RequestUserRankingList(callBackData => {
             if (callBackData.result)
             {
                 HNSingleton<PersonalInfo>.Instance.IsMainPanel = false;
@@ -777,7 +776,7 @@ public class UIManager : MonoBehaviour
             lastOnClickTime = TimeManager.GetNowTimeInt();
         }
 
-        ClientNET.Instance.GetWithdrawalAmountList((RequestCallBackData callBackData) =>
+        ClientNET.Instance.GetWithdrawalAmountList(callBackData =>
         {
             if (callBackData.result)
             {

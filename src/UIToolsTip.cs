@@ -48,14 +48,14 @@ public class UIToolsTip : MonoBehaviour
     /// AutoCloseCover skips the queue and the isShow gate, so it always opens, even on top of a
     /// dialog that is already showing.
     /// </summary>
-    public void OpenDialog(DialogType type, string text, Action<DialogButton> clickBack = null, string titltTxt = "")
+    public void OpenDialog(DialogType type, string text, Action<DialogButton> clickBack = null, string titleTxt = "")
     {
         DialogInfo dialogInfo = new DialogInfo();
         dialogInfo.type = type;
         dialogInfo.text = text;
         dialogInfo.btnOnclickEvent = clickBack;
         dialogHasOpened = true;
-        dialogInfo.titleTxt = titltTxt;
+        dialogInfo.titleTxt = titleTxt;
 
         if (type != DialogType.AutoCloseCover)
         {
@@ -375,14 +375,14 @@ public class UIToolsTip : MonoBehaviour
     /// </summary>
     public void OpenWindows(Transform t)
     {
-        Transform bagTans = t.Find("Bg");
-        if (bagTans != null)
+        Transform bg = t.Find("Bg");
+        if (bg != null)
         {
-            bagTans.transform.localScale = Vector3.zero;
+            bg.transform.localScale = Vector3.zero;
             Sequence sequence = DOTween.Sequence();
-            sequence.Append(bagTans.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.4f));
-            sequence.Append(bagTans.DOScale(new Vector3(0.8f, 0.8f, 0.8f), 0.2f));
-            sequence.Append(bagTans.DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
+            sequence.Append(bg.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.4f));
+            sequence.Append(bg.DOScale(new Vector3(0.8f, 0.8f, 0.8f), 0.2f));
+            sequence.Append(bg.DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
         }
     }
 
@@ -399,15 +399,15 @@ public class UIToolsTip : MonoBehaviour
         {
             return false;
         }
-        int num0 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "DailyPlaqueAdsCeiling").value1;//每日插屏广告上限
-        int num1 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "PlaqueAdsPercentage").value1;//插屏广告衡量百分比
-        int num2 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "PlaqueAdsOpenLevel").value1;//插屏广告开启条件
-        int num3 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "PlaqueAdsSpace").value1;//插屏广告间隔
+        int dailyCeiling = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "DailyPlaqueAdsCeiling").value1;//每日插屏广告上限
+        int percentage = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "PlaqueAdsPercentage").value1;//插屏广告衡量百分比
+        int openLevel = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "PlaqueAdsOpenLevel").value1;//插屏广告开启条件
+        int interval = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "PlaqueAdsSpace").value1;//插屏广告间隔
 
-        if (HNSingleton<PersonalInfo>.Instance.Level > num2 && TimeManager.GetNowTimeInt() - HNSingleton<PersonalInfo>.Instance.ShowIntersitialTime > num3)
+        if (HNSingleton<PersonalInfo>.Instance.Level > openLevel && TimeManager.GetNowTimeInt() - HNSingleton<PersonalInfo>.Instance.ShowIntersitialTime > interval)
         {
             int rand = UnityEngine.Random.Range(0, 101);
-            if (rand < num1)
+            if (rand < percentage)
             {
                 return true;
             }
@@ -424,14 +424,14 @@ public class UIToolsTip : MonoBehaviour
         {
             return false;
         }
-        int num0 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "NativeAdCeiling").value1;//每日信息流广告上限
-        int num1 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "NativeAdPercentage").value1;//信息流广告衡量百分比
-        int num2 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "NativeAdCD").value1;//信息流CD(s)
+        int dailyCeiling = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "NativeAdCeiling").value1;//每日信息流广告上限
+        int percentage = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "NativeAdPercentage").value1;//信息流广告衡量百分比
+        int cooldown = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "NativeAdCD").value1;//信息流CD(s)
 
-        if (TimeManager.GetNowTimeInt() - HNSingleton<PersonalInfo>.Instance.ShowNativeTime > num2)
+        if (TimeManager.GetNowTimeInt() - HNSingleton<PersonalInfo>.Instance.ShowNativeTime > cooldown)
         {
             int rand = UnityEngine.Random.Range(0, 101);
-            if (rand < num1)
+            if (rand < percentage)
             {
                 return true;
             }
@@ -448,14 +448,14 @@ public class UIToolsTip : MonoBehaviour
         {
             return false;
         }
-        int num0 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "FullScreenADCeiling").value1;//每日全屏广告上限
-        int num1 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "FullScreenADPercentage").value1;//全屏广告衡量百分比
-        int num2 = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "FullScreenADCD").value1;//全屏广告CD(s)
+        int dailyCeiling = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "FullScreenADCeiling").value1;//每日全屏广告上限
+        int percentage = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "FullScreenADPercentage").value1;//全屏广告衡量百分比
+        int cooldown = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "FullScreenADCD").value1;//全屏广告CD(s)
 
-        if (TimeManager.GetNowTimeInt() - HNSingleton<PersonalInfo>.Instance.ShowFullAdTime > num2)
+        if (TimeManager.GetNowTimeInt() - HNSingleton<PersonalInfo>.Instance.ShowFullAdTime > cooldown)
         {
             int rand = UnityEngine.Random.Range(0, 101);
-            if (rand < num1)
+            if (rand < percentage)
             {
                 return true;
             }

@@ -4,7 +4,7 @@ using UnityEngine;
 public class BackgroundMusic : MonoBehaviour
 {
     public static BackgroundMusic Instance;
-    private AudioSource audioSources;
+    private AudioSource audioSource;
 
     /// <summary>
     /// The first instance becomes Instance and survives scene loads, so music carries across
@@ -18,7 +18,7 @@ public class BackgroundMusic : MonoBehaviour
             return;
         }
         Instance = this;
-        audioSources = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
         DontDestroyOnLoad(gameObject);
     }
 
@@ -27,11 +27,11 @@ public class BackgroundMusic : MonoBehaviour
     {
         if (status)
         {
-            audioSources.Play();
+            audioSource.Play();
         }
         else
         {
-            audioSources.Stop();
+            audioSource.Stop();
         }
     }
 
@@ -41,21 +41,21 @@ public class BackgroundMusic : MonoBehaviour
         {
             // Matched by clip name, so asking for the playing track does not restart it, provided
             // the asset name equals the argument.
-            if (audioSources.clip == null || clip != audioSources.clip.name)
+            if (audioSource.clip == null || clip != audioSource.clip.name)
             {
-                audioSources.clip = HNSingleton<ResourceLoader>.Instance.LoadAudioClip("Audio/" + clip);
-                audioSources.Play();             
+                audioSource.clip = HNSingleton<ResourceLoader>.Instance.LoadAudioClip("Audio/" + clip);
+                audioSource.Play();             
             }
         }
         else
         {
-            audioSources.Stop();
+            audioSource.Stop();
         }
     }
 
     public void SetAudioSound(float sound)
     {
-        if(audioSources!=null)
-        audioSources.volume = sound;
+        if(audioSource!=null)
+        audioSource.volume = sound;
     }
 }

@@ -122,7 +122,6 @@ public class GetHealthPanel : MonoBehaviour
     {
         if (requestCallBackData.result)
         {
-            _ = HNSingleton<PersonalInfo>.Instance.ExpressRewardAdDatas;
             ADManager.Instance.ShowRewardVideo(CloseADCallBack, LoadEXErroCallBack);
         }else
         {
@@ -143,14 +142,14 @@ public class GetHealthPanel : MonoBehaviour
     {
         if (requestCallBackData.result)
         {
-            int maxS = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(data => data.constant == "HealthCeiling").value1;
+            int ceiling = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(data => data.constant == "HealthCeiling").value1;
             // With 28 stamina, hp 5 and ceiling 30, the result is 30.
             HNSingleton<PersonalInfo>.Instance.CurHealth += hp;
             // Counts the day's ad refills for UIManager.OnClickAddHealth.
             HNSingleton<PersonalInfo>.Instance.HealthADCeiling++;
-            if(HNSingleton<PersonalInfo>.Instance.CurHealth >= maxS)
+            if(HNSingleton<PersonalInfo>.Instance.CurHealth >= ceiling)
             {
-                HNSingleton<PersonalInfo>.Instance.CurHealth = maxS;
+                HNSingleton<PersonalInfo>.Instance.CurHealth = ceiling;
             }
             ADManager.Instance.CleanNativeView();
             UIManager.Instance.UpdateHealthTxt();

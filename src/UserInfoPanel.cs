@@ -88,11 +88,11 @@ public class UserInfoPanel : MonoBehaviour
         // The avatar is fetched only here, so it is loaded on the first Open only.
         StartCoroutine(UIToolsTip.Instance.GetImage(HNSingleton<PersonalInfo>.Instance.Avatar, this.UserIcon));
 
-        musicTog.onValueChanged.AddListener(MusicSlider);
+        musicTog.onValueChanged.AddListener(OnMusicToggle);
 
-        soundTog.onValueChanged.AddListener(SoundSlider);
+        soundTog.onValueChanged.AddListener(OnSoundToggle);
 
-        shokTog.onValueChanged.AddListener(ShokSlider);
+        shokTog.onValueChanged.AddListener(OnShokToggle);
 
         CloseBtn.onClick.AddListener(Close);
 
@@ -159,17 +159,17 @@ public class UserInfoPanel : MonoBehaviour
         Find();
         LoadUI();
     }
-    void MusicSlider(bool isOn)
+    void OnMusicToggle(bool isOn)
     {
         PersonalInfo.Instance.MusicIsOn = isOn;
         BackgroundMusic.Instance.AudioManager_OnMusicStatusChangedEvent(isOn);
     }
-    void SoundSlider(bool isOn)
+    void OnSoundToggle(bool isOn)
     {
         PersonalInfo.Instance.SoundIsOn = isOn;
         AudioManager.instance.ToggleSoundStatus(isOn);
     }
-    void ShokSlider(bool isOn)
+    void OnShokToggle(bool isOn)
     {
         PersonalInfo.Instance.ShokIsOn = isOn;
         Debug.Log(" userinfo PersonalInfo.Instance.ShokIsOn" + PersonalInfo.Instance.ShokIsOn);

@@ -124,7 +124,7 @@ public class RankingPanel_New : MonoBehaviour
 
     RankType CurRankType = RankType.RankDay;
     RankType lastRantype = RankType.RankDay;
-    int rankPoolMoney = 100;
+    int minPoolMoney = 100;
 
     void WeekToggleListenet(bool isOn)
     {
@@ -255,8 +255,8 @@ public class RankingPanel_New : MonoBehaviour
                     // 5000 and coefficient 3, the row shows 1500. Here money is the larger of the
                     // current pool and the minimum, set by UpdatePoolUI, so that method must run
                     // before this one.
-                    int rankPoolMoney = money * HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.config[i].coefficient / 10;
-                    item.Open(list[i], true, rankPoolMoney);
+                    int reward = money * HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.config[i].coefficient / 10;
+                    item.Open(list[i], true, reward);
                 }
             }
            
@@ -321,8 +321,8 @@ public class RankingPanel_New : MonoBehaviour
                 {
                     // Daily tiers hold a fixed money amount per place instead of a coefficient
                     // applied to the pool.
-                    int rankPoolMoney = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config[i].money;
-                    item.Open(list[i], true, rankPoolMoney);
+                    int reward = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config[i].money;
+                    item.Open(list[i], true, reward);
                 }
             }
         }
@@ -448,8 +448,8 @@ public class RankingPanel_New : MonoBehaviour
                     // floored money value used for the list rows. The value is divided by 10 and
                     // then scaled by 0.01 for display. For example, a pool of 5000 with
                     // coefficient 3 gives 1500, which shows as "15元".
-                    int rankPoolMoney = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.CurrentPoolYuan * HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.config.Find(t => t.id == user.Index + 1).coefficient / 10;
-                    if (rankPoolMoney <= 0)
+                    int reward = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.CurrentPoolYuan * HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.config.Find(t => t.id == user.Index + 1).coefficient / 10;
+                    if (reward <= 0)
                     {
                         MoneyTxt.transform.parent.gameObject.SetActive(false);
                         NameTxt.transform.localPosition = new Vector3(37.2f, 5.0f, 0f);
@@ -458,7 +458,7 @@ public class RankingPanel_New : MonoBehaviour
                     else
                     {
                         // The stored amount is multiplied by 0.01 so the text is shown in 元.
-                        MoneyTxt.text = (rankPoolMoney * 0.01f).ToString() + "元";
+                        MoneyTxt.text = (reward * 0.01f).ToString() + "元";
                         MoneyTxt.transform.parent.gameObject.SetActive(true);
                         PointTxt.transform.localPosition = new Vector3(196f, 33.4f, 0f);
                         NameTxt.transform.localPosition = new Vector3(37.2f, 33.4f, 0f);
@@ -476,8 +476,8 @@ public class RankingPanel_New : MonoBehaviour
 
                 if (HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas != null && HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config.Find(t => t.id == user.Index + 1) != null)
                 {
-                    int rankPoolMoney = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config.Find(t => t.id == user.Index + 1).money;
-                    if (rankPoolMoney <= 0)
+                    int reward = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Day.config.Find(t => t.id == user.Index + 1).money;
+                    if (reward <= 0)
                     {
                         MoneyTxt.transform.parent.gameObject.SetActive(false);
                         NameTxt.transform.localPosition = new Vector3(37.2f, 5.0f, 0f);
@@ -485,7 +485,7 @@ public class RankingPanel_New : MonoBehaviour
                     }
                     else
                     {
-                        MoneyTxt.text = (rankPoolMoney * 0.01f).ToString() + "元";
+                        MoneyTxt.text = (reward * 0.01f).ToString() + "元";
                         MoneyTxt.transform.parent.gameObject.SetActive(true);
                         PointTxt.transform.localPosition = new Vector3(196f, 33.4f, 0f);
                         NameTxt.transform.localPosition = new Vector3(37.2f, 33.4f, 0f);
@@ -595,7 +595,7 @@ public class RankingPanel_New : MonoBehaviour
                     // Taking the larger of the live pool and the minimum floor keeps the bar's
                     // fill between 0 and 1. For example, a pool of 300 against a floor of 1000
                     // fills the bar to 0.3.
-                    money = curMoney > rankPoolMoney ? curMoney : rankPoolMoney;
+                    money = curMoney > minPoolMoney ? curMoney : minPoolMoney;
                 }
 
                 if (PoolMoney != null)
@@ -673,12 +673,12 @@ public class RankingPanel_New : MonoBehaviour
                 {
                     // The floor comes from the "WeekRankMinMoney" system constant. If that
                     // constant is absent, the field keeps its earlier value, which starts at 100.
-                    rankPoolMoney = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "WeekRankMinMoney").value1;
+                    minPoolMoney = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "WeekRankMinMoney").value1;
                 }
                 if (HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas != null)
                 {
                     curMoney = HNSingleton<PersonalInfo>.Instance.rankPoolAllDatas.Week.CurrentPoolYuan;
-                    money = curMoney > rankPoolMoney ? curMoney : rankPoolMoney;
+                    money = curMoney > minPoolMoney ? curMoney : minPoolMoney;
                 }
 
                 if (PoolMoney != null)

@@ -39,7 +39,6 @@ public class RankingPanel_New : MonoBehaviour
     Transform TotalCenter;
 
     bool isFind = false;
-    List<RankingItem> rankingItems;
     /// <summary>
     /// This caches every child reference and wires the listeners exactly once. Running it a second
     /// time would attach duplicate click handlers.

@@ -93,10 +93,10 @@ public class SmallRankingPanel : MonoBehaviour
     Image HeadImg;
     /// <summary>
     /// Throttle timestamp for the detail-record button. The reward button uses the separate
-    /// lastOnClickTime field, so the two limits do not affect each other.
+    /// lastRewardClickTime field, so the two limits do not affect each other.
     /// </summary>
     public int LastOnClickTime { get; private set; }
-    int lastOnClickTime = 0;
+    int lastRewardClickTime = 0;
     Button RewardBtn;
     Image MyRankingItemImg;
     string orderID = "";
@@ -230,12 +230,12 @@ public class SmallRankingPanel : MonoBehaviour
     private void OnClickRewardBtn()
     {
         // Rejects reward clicks less than 5 GetNowTimeInt units apart, and shows a tip instead.
-        if (TimeManager.GetNowTimeInt() - lastOnClickTime < 5)
+        if (TimeManager.GetNowTimeInt() - lastRewardClickTime < 5)
         {
             UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, "点击过于频繁！");
             return;
         }
-        lastOnClickTime = TimeManager.GetNowTimeInt();
+        lastRewardClickTime = TimeManager.GetNowTimeInt();
         switch (curRankType)
         {
             case RankType.RankWeek:

@@ -108,11 +108,11 @@ public class LastRankPanel : MonoBehaviour
         {
             CurRankType = RankType.RankWeek;
             // lastRantype starts as RankDay, so turning the day tab on at start does nothing; Open
-            // does the first load. LoadRankDayItem loads whichever tab CurRankType names.
+            // does the first load. LoadRankItem loads whichever tab CurRankType names.
             if (lastRantype != CurRankType)
             {
                 lastRantype = CurRankType;
-                LoadRankDayItem();
+                LoadRankItem();
             }
         }
     }
@@ -125,12 +125,12 @@ public class LastRankPanel : MonoBehaviour
             if (lastRantype != CurRankType)
             {
                 lastRantype = CurRankType;
-                LoadRankDayItem();
+                LoadRankItem();
             }
         }
     }
 
-    private void LoadRankDayItem()
+    private void LoadRankItem()
     {
         // Once both tabs have been built, calls only swap visibility. Later changes to
         // historyRankAllDatas are then not shown. Until both are built, each call re-runs Init on
@@ -189,6 +189,6 @@ public class LastRankPanel : MonoBehaviour
         // The panel was created as first sibling. Moving it last draws it above the other UI.
         transform.SetAsLastSibling();
         // CurRankType is kept across closes, so reopening shows the last chosen tab.
-        LoadRankDayItem();
+        LoadRankItem();
     }
 }

@@ -68,7 +68,7 @@ public class LastRankItem : MonoBehaviour
     }
 
 
-    public void Open(RankingUserData data, bool isShowReward = false, int rewrd = 0)
+    public void Open(RankingUserData data, bool isShowReward = false, int reward = 0)
     {
         // data.Index is zero-based and the shown rank is one-based, so Index 0 is shown as rank 1.
         RankIndex = data.Index + 1;
@@ -118,8 +118,8 @@ public class LastRankItem : MonoBehaviour
             moneyTxt.transform.parent.gameObject.SetActive(true);
             NameTxt.transform.localPosition = new Vector3(6, 24.4f, 0);
             ScoreTxt.transform.localPosition = new Vector3(183, 22.4f, 0);
-            // rewrd is in hundredths, so 150 is shown as "1.5元".
-            moneyTxt.text = (rewrd * 0.01f).ToString()+"元";
+            // reward is in hundredths, so 150 is shown as "1.5元".
+            moneyTxt.text = (reward * 0.01f).ToString()+"元";
         }
         else
         {

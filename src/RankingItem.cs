@@ -85,7 +85,7 @@ public class RankingItem : MonoBehaviour
     /// <summary>
     /// 打开排行榜
     /// </summary>
-    public void Open(RankingUserData data, bool isShowReward = false, int rewrd = 0)
+    public void Open(RankingUserData data, bool isShowReward = false, int reward = 0)
     {
         Find();
         RankIndex = data.Index + 1;
@@ -127,7 +127,7 @@ public class RankingItem : MonoBehaviour
             HeadImg.gameObject.SetActive(false);
 
         }
-        if (rewrd == 0)
+        if (reward == 0)
         {
             isShowReward = false;
         }
@@ -136,7 +136,7 @@ public class RankingItem : MonoBehaviour
             moneyTxt.transform.parent.gameObject.SetActive(true);
             NameTxt.transform.localPosition = new Vector3(6f, 24.4f, 0);
             ScoreTxt.transform.localPosition = new Vector3(183f, 22.4f, 0);
-            moneyTxt.text = (rewrd * 0.01f).ToString() + "元";
+            moneyTxt.text = (reward * 0.01f).ToString() + "元";
         }
         else
         {

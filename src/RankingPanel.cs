@@ -173,7 +173,7 @@ public class RankingPanel : MonoBehaviour
             return;
         }
 
-        HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList.Sort((RankingUserData x, RankingUserData y) => x.Index.CompareTo(y.Index));
+        HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList.Sort((x, y) => x.Index.CompareTo(y.Index));
         for (int i = childCount; i < HNSingleton<PersonalInfo>.Instance.curRankingDatas.RankList.Count; i++)
         {
             Transform tra = HNSingleton<ResourceLoader>.Instance.Load("UI/RankingItem", partentTra).transform;

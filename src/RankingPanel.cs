@@ -129,8 +129,7 @@ public class RankingPanel : MonoBehaviour
         HNSingleton<PersonalInfo>.Instance.rankDatas.rewardTime = TimeManager.GetNowTimeDayInt();
         ClientNET.Instance.RequestSaveGameData(GameModular.Rank.ToString(), JsonConvert.SerializeObject(HNSingleton<PersonalInfo>.Instance.rankDatas));
         RewardBtn.interactable = false;
-        Dictionary<string, object> data = new Dictionary<string, object>();
-        BuriedPointCtl.SendTackEvent("Ranking_Get", data);
+        BuriedPointCtl.SendTackEvent("Ranking_Get", new Dictionary<string, object>());
         ReceiveRedEnvelopePanel.Instance.SetInfo("排行红包", RewardList[user.Index], RewardList[user.Index] * 2);
         ClientNET.Instance.RequestSaveGameData(GameModular.Rank.ToString(), JsonConvert.SerializeObject(HNSingleton<PersonalInfo>.Instance.rankDatas));
     }
@@ -139,8 +138,7 @@ public class RankingPanel : MonoBehaviour
     /// </summary>
     public void Open()
     {
-        Dictionary<string, object> data = new Dictionary<string, object>();
-        BuriedPointCtl.SendTackEvent("Ranking_view", data);
+        BuriedPointCtl.SendTackEvent("Ranking_view", new Dictionary<string, object>());
 
         HNSingleton<PersonalInfo>.Instance.IsMainPanel = false;
         transform.SetAsLastSibling();

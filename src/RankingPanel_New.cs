@@ -528,8 +528,7 @@ public class RankingPanel_New : MonoBehaviour
         // Unclaimed rewards from earlier periods open their panel automatically each time this
         // screen opens.
         ShowLastRankPanel();
-        Dictionary<string, object> dictonary = new Dictionary<string, object>();
-        BuriedPointCtl.SendTackEvent("Ranking_view", dictonary);
+        BuriedPointCtl.SendTackEvent("Ranking_view", new Dictionary<string, object>());
         Debug.Log(string.Format("int_{0}_R", HNSingleton<PersonalInfo>.Instance.CurPanelType));
     }
 

@@ -255,8 +255,7 @@ public class SmallRankingPanel : MonoBehaviour
                     // Monthly rankings have no reward path; the default case does nothing.
                     var data = RankLastWeek.RankList.Find(g => g.UserId == RankLastWeek.RankUser.UserId);
                     ClientNET.Instance.GetRankPayment(data.mID, data.money, "week", CallGetRankPaymentBack);
-                    Dictionary<string, object> eventPara = new Dictionary<string, object>();
-                    BuriedPointCtl.SendTackEvent("Ranking_Get", eventPara);
+                    BuriedPointCtl.SendTackEvent("Ranking_Get", new Dictionary<string, object>());
                 }
                 else
                 {
@@ -275,8 +274,7 @@ public class SmallRankingPanel : MonoBehaviour
                     }
                     var data = RankLastDay.RankList.Find(g => g.UserId == RankLastDay.RankUser.UserId);
                     ClientNET.Instance.GetRankPayment(data.mID, data.money, "day", CallGetRankPaymentBack);
-                    Dictionary<string, object> eventPara = new Dictionary<string, object>();
-                    BuriedPointCtl.SendTackEvent("Ranking_Get", eventPara);
+                    BuriedPointCtl.SendTackEvent("Ranking_Get", new Dictionary<string, object>());
                 }
                 else
                 {

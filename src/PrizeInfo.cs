@@ -28,7 +28,7 @@ public class PrizeInfo : MonoBehaviour
         // A null button means first opening, so the close listener is added only once.
         if (CloseBtn == null)
         {
-            CloseBtn = transform.Find("Bg/CloseBtn").GetComponent<Button>(); ;
+            CloseBtn = transform.Find("Bg/CloseBtn").GetComponent<Button>();
             CloseBtn.onClick.AddListener(Close);
         }
     }

@@ -525,7 +525,7 @@ public class SmallRankingPanel : MonoBehaviour
                 {
                     // With no reward, name and score sit centred at y 0.
                     RedTxt.transform.parent.gameObject.SetActive(false);
-                    NameTxt.transform.localPosition = new Vector3(55.9f, 0, 0); ;
+                    NameTxt.transform.localPosition = new Vector3(55.9f, 0, 0);
                     PointTxt.transform.localPosition = new Vector3(196, 0, 0);
                 }
                 break;
@@ -542,7 +542,7 @@ public class SmallRankingPanel : MonoBehaviour
                 else
                 {
                     RedTxt.transform.parent.gameObject.SetActive(false);
-                    NameTxt.transform.localPosition = new Vector3(55.9f, 0, 0); ;
+                    NameTxt.transform.localPosition = new Vector3(55.9f, 0, 0);
                     PointTxt.transform.localPosition = new Vector3(196, 0, 0);
                 }
                 break;

@@ -63,7 +63,7 @@ public class RedPackOkPanel : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		btn_Receive.gameObject.SetActive(value: false);
+		btn_Receive.gameObject.SetActive(false);
 		curTime = 0f;
 	}
 
@@ -72,9 +72,9 @@ public class RedPackOkPanel : MonoBehaviour
 		Init();
 		// The default delay is 3s. ButtonDelay.value1 is in milliseconds, e.g. 2500 gives 2.5s.
 		timer = 3f;
-		if (HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find((SystemConstantData t) => t.constant == "ButtonDelay") != null)
+		if (HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(t => t.constant == "ButtonDelay") != null)
 		{
-			timer = (float)HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find((SystemConstantData t) => t.constant == "ButtonDelay").value1 * 0.001f;
+			timer = HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(t => t.constant == "ButtonDelay").value1 * 0.001f;
 		}
 	}
 
@@ -94,7 +94,7 @@ public class RedPackOkPanel : MonoBehaviour
 		}
 		else
 		{
-			btn_Receive.gameObject.SetActive(value: true);
+			btn_Receive.gameObject.SetActive(true);
 		}
 	}
 
@@ -102,7 +102,7 @@ public class RedPackOkPanel : MonoBehaviour
 	{
 		UIToolsTip.Instance.ShowIntersitialAndNative(PanelType.MainOnlinePack);
 		base.transform.SetAsLastSibling();
-		base.gameObject.SetActive(value: true);
+		base.gameObject.SetActive(true);
 		txt_Title.text = titleStr;
 		txt_RedEnvelope.text = redEnvelopeNum.ToString();
 		// The doubled button text shows redEnvelopeNum as passed in.
@@ -130,10 +130,10 @@ public class RedPackOkPanel : MonoBehaviour
 			dictionary.Add("hongbao_type", HNSingleton<PersonalInfo>.Instance.adType.ToString());
 			dictionary.Add("hongbao_manageType", "AD");
 			BuriedPointCtl.SendTackEvent("hongbaoReceive", dictionary);
-			Debug.Log((object)("adType" + HNSingleton<PersonalInfo>.Instance.adType.ToString()));
-			Debug.Log((object)("PersonalInfo.Instance.adType" + HNSingleton<PersonalInfo>.Instance.adType));
-			Debug.Log((object)"OnDoubleReceiveClick");
-			Debug.Log((object)("PersonalInfo.Instance.adType =" + HNSingleton<PersonalInfo>.Instance.adType));
+			Debug.Log("adType" + HNSingleton<PersonalInfo>.Instance.adType.ToString());
+			Debug.Log("PersonalInfo.Instance.adType" + HNSingleton<PersonalInfo>.Instance.adType);
+			Debug.Log("OnDoubleReceiveClick");
+			Debug.Log("PersonalInfo.Instance.adType =" + HNSingleton<PersonalInfo>.Instance.adType);
 			ClientNET.Instance.RequestExpressRewardAd(HNSingleton<PersonalInfo>.Instance.adType, 0, CallExpressRewardAdBack);
 		}
 	}
@@ -142,7 +142,6 @@ public class RedPackOkPanel : MonoBehaviour
 	{
 		if (requestCallBackData.result)
 		{
-			_ = HNSingleton<PersonalInfo>.Instance.ExpressRewardAdDatas;
 			// If the video cannot play, a wait notice is shown and the panel stays open.
 			ADManager.Instance.ShowRewardVideo(CloseADCallBack, LoadEXErroCallBack);
 		}
@@ -185,7 +184,7 @@ public class RedPackOkPanel : MonoBehaviour
 			LastOnClickTime = TimeManager.GetNowTimeInt();
 			redEnvelopeCallback?.Invoke();
 			ADManager.Instance.CleanNativeView();
-			base.gameObject.SetActive(value: false);
+			base.gameObject.SetActive(false);
 		}
 	}
 
@@ -195,9 +194,9 @@ public class RedPackOkPanel : MonoBehaviour
 		{
 			AudioManager.instance.PlayOneShotClip("Reward");
 			// If ClamExp is missing from the config, no experience is added.
-			if (HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find((SystemConstantData d) => d.constant == "ClamExp") != null)
+			if (HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "ClamExp") != null)
 			{
-				UIToolsTip.Instance.AddPlayerExp(HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find((SystemConstantData d) => d.constant == "ClamExp").value1);
+				UIToolsTip.Instance.AddPlayerExp(HNSingleton<PersonalInfo>.Instance.gameConfig.SystemConstantList.Find(d => d.constant == "ClamExp").value1);
 			}
 			if (HNSingleton<PersonalInfo>.Instance.ShokIsOn)
 			{
@@ -209,7 +208,7 @@ public class RedPackOkPanel : MonoBehaviour
 			RedBagMoveAnim.Instance.OnMove(btn_DoubleReceive.transform.position, UIManager.Instance.GoldImg.position, 10);
 			UIManager.Instance.UpdateBagRedText();
 			ADManager.Instance.CleanNativeView();
-			base.gameObject.SetActive(value: false);
+			base.gameObject.SetActive(false);
 		}
 		else
 		{

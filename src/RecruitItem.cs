@@ -76,13 +76,13 @@ public class RecruitItem : MonoBehaviour
 		// visible but disabled.
 		if (recruitData.group_invite_done == null || recruitData.group_invite_done.Count < 1)
 		{
-			RecruitBtn.gameObject.SetActive(value: true);
+			RecruitBtn.gameObject.SetActive(true);
 			RecruitBtn.onClick.AddListener(OnClickRecruit);
-			ReceiveBtn.gameObject.SetActive(value: false);
+			ReceiveBtn.gameObject.SetActive(false);
 			return;
 		}
-		RecruitBtn.gameObject.SetActive(value: false);
-		ReceiveBtn.gameObject.SetActive(value: true);
+		RecruitBtn.gameObject.SetActive(false);
+		ReceiveBtn.gameObject.SetActive(true);
 		if (recruitData.group_invite_done[0].status == 0)
 		{
 			ReceiveBtn.interactable = false;
@@ -100,7 +100,7 @@ public class RecruitItem : MonoBehaviour
 		{
 			// The current UserID is appended as the invitorid query parameter.
 			string text = HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url + "?invitorid=" + HNSingleton<PersonalInfo>.Instance.UserID;
-			Debug.Log((object)("分享地址" + text));
+			Debug.Log("分享地址" + text);
 			LanberelPlugins.Social.DirectShare(Platform.WEIXIN, "全民消除王邀你来拿红包哦!!", "", "全民消除王", text, WXShareCallback);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("game_shareType", "WEIXIN");
@@ -110,7 +110,7 @@ public class RecruitItem : MonoBehaviour
 
 	private void WXShareCallback(string code, string msg)
 	{
-		Debug.Log((object)"WXShareCallback.");
+		Debug.Log("WXShareCallback.");
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		// Any non-empty code counts as success, and a null or empty code as failure. Either way,
 		// exactly one game_share event with isShareSuccess is sent.

@@ -41,7 +41,7 @@ public class RecruitPanel : MonoBehaviour
 	{
 		// IsMainPanel stays false while this panel is open, and Close sets it back to true.
 		HNSingleton<PersonalInfo>.Instance.IsMainPanel = false;
-		base.gameObject.SetActive(value: true);
+		base.gameObject.SetActive(true);
 		Find();
 		Load();
 	}
@@ -61,13 +61,13 @@ public class RecruitPanel : MonoBehaviour
 
 	private void OnClickRecruitBtn()
 	{
-		Debug.Log((object)"点击分享按钮");
-		Debug.Log((object)HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url);
+		Debug.Log("点击分享按钮");
+		Debug.Log(HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url);
 		// Same share flow and analytics as on each list row.
 		if (!string.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url))
 		{
 			string text = HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url + "?invitorid=" + HNSingleton<PersonalInfo>.Instance.UserID;
-			Debug.Log((object)("分享地址" + text));
+			Debug.Log("分享地址" + text);
 			LanberelPlugins.Social.DirectShare(Platform.WEIXIN, "全民消除王邀你来拿红包哦!!", "", "全民消除王", text, WXShareCallback);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("game_shareType", "WEIXIN");
@@ -77,7 +77,7 @@ public class RecruitPanel : MonoBehaviour
 
 	private void WXShareCallback(string code, string msg)
 	{
-		Debug.Log((object)"WXShareCallback.");
+		Debug.Log("WXShareCallback.");
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		// A non-empty code counts as success. Both branches send one game_share event.
 		if (code != null && code.Length > 0)
@@ -117,6 +117,6 @@ public class RecruitPanel : MonoBehaviour
 	private void Close()
 	{
 		HNSingleton<PersonalInfo>.Instance.IsMainPanel = true;
-		base.gameObject.SetActive(value: false);
+		base.gameObject.SetActive(false);
 	}
 }

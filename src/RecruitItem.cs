@@ -31,9 +31,9 @@ public class RecruitItem : MonoBehaviour
 
 	private Image HeadIcon;
 
-	public void Open(RecruitData o)
+	public void Open(RecruitData data)
 	{
-		recruitData = o;
+		recruitData = data;
 		Find();
 		UpdateUI();
 	}
@@ -99,9 +99,9 @@ public class RecruitItem : MonoBehaviour
 		if (!string.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url))
 		{
 			// The current UserID is appended as the invitorid query parameter.
-			string text = HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url + "?invitorid=" + HNSingleton<PersonalInfo>.Instance.UserID;
-			Debug.Log("分享地址" + text);
-			LanberelPlugins.Social.DirectShare(Platform.WEIXIN, "全民消除王邀你来拿红包哦!!", "", "全民消除王", text, WXShareCallback);
+			string shareUrl = HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url + "?invitorid=" + HNSingleton<PersonalInfo>.Instance.UserID;
+			Debug.Log("分享地址" + shareUrl);
+			LanberelPlugins.Social.DirectShare(Platform.WEIXIN, "全民消除王邀你来拿红包哦!!", "", "全民消除王", shareUrl, WXShareCallback);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("game_shareType", "WEIXIN");
 			BuriedPointCtl.SendTackEvent("game_share", dictionary);

@@ -66,9 +66,9 @@ public class RecruitPanel : MonoBehaviour
 		// Same share flow and analytics as on each list row.
 		if (!string.IsNullOrEmpty(HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url))
 		{
-			string text = HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url + "?invitorid=" + HNSingleton<PersonalInfo>.Instance.UserID;
-			Debug.Log("分享地址" + text);
-			LanberelPlugins.Social.DirectShare(Platform.WEIXIN, "全民消除王邀你来拿红包哦!!", "", "全民消除王", text, WXShareCallback);
+			string shareUrl = HNSingleton<PersonalInfo>.Instance.curVersionData.GameVersion.share_url + "?invitorid=" + HNSingleton<PersonalInfo>.Instance.UserID;
+			Debug.Log("分享地址" + shareUrl);
+			LanberelPlugins.Social.DirectShare(Platform.WEIXIN, "全民消除王邀你来拿红包哦!!", "", "全民消除王", shareUrl, WXShareCallback);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary.Add("game_shareType", "WEIXIN");
 			BuriedPointCtl.SendTackEvent("game_share", dictionary);
@@ -108,9 +108,9 @@ public class RecruitPanel : MonoBehaviour
 		// empty. The new rows sit beside the old ones until the deferred destroys run.
 		for (int j = 0; j < HNSingleton<PersonalInfo>.Instance.RecruitDatas.Count; j++)
 		{
-			Transform obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RecruitItem", RecruitTra).transform;
-			obj.localScale = Vector3.one;
-			obj.gameObject.AddComponent<RecruitItem>().Open(HNSingleton<PersonalInfo>.Instance.RecruitDatas[j]);
+			Transform row = HNSingleton<ResourceLoader>.Instance.Load("UI/RecruitItem", RecruitTra).transform;
+			row.localScale = Vector3.one;
+			row.gameObject.AddComponent<RecruitItem>().Open(HNSingleton<PersonalInfo>.Instance.RecruitDatas[j]);
 		}
 	}
 

@@ -124,8 +124,6 @@ public class ReceiveRedEnvelopePanel : MonoBehaviour
 
         if (requestCallBackData.result)
         {
-            ExpressRewardAdData expressRewardAd = HNSingleton<PersonalInfo>.Instance.ExpressRewardAdDatas;
-
             ADManager.Instance.ShowRewardVideo(CloseADCallBack, LoadEXErroCallBack);
 
         }

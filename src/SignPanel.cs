@@ -347,7 +347,6 @@ public class SignPanel : MonoBehaviour
         //请求结果
         if (requestCallBackData.result == true)
         {
-            ExpressRewardAdData arewardAdDataBin = HNSingleton<PersonalInfo>.Instance.ExpressRewardAdDatas;
             ADManager.Instance.ShowRewardVideo(CloseADCallBack, LoadEXErroCallBack);
         }
         else

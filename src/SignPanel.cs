@@ -132,8 +132,8 @@ public class SignPanel : MonoBehaviour
         //打开红包弹框
         RedPackOkPanel.Instance.SetInfo("签到红包",
             HNSingleton<PersonalInfo>.Instance.gameConfig.DaySignList[ReissueIndex - 1].Value1,
-            new System.Action(CallRedPackOkPanelColse),
-            new System.Action(CallRedPackOkPanelOne));
+            CallRedPackOkPanelColse,
+            CallRedPackOkPanelOne);
     }
     /// <summary>
     /// 单倍
@@ -330,7 +330,7 @@ public class SignPanel : MonoBehaviour
         lastOnClickTime = TimeManager.GetNowTimeInt();
         HNSingleton<PersonalInfo>.Instance.rewardType = RewardAdType.DailyReceive;
         ClientNET.Instance.RequestExpressRewardAd(HNSingleton<PersonalInfo>.Instance.adType, 0,
-            new ClientNET.RequestDataCallback(CallExpressRewardAdBack));
+            CallExpressRewardAdBack);
         int nowadaysDay = TimestampToDay(TimeManager.GetNowTimeInt());
         Dictionary<string, object> dic = new Dictionary<string, object>();
         dic.Add("sign_dailyReceive_clickType", nowadaysDay.ToString());
@@ -369,7 +369,7 @@ public class SignPanel : MonoBehaviour
     {
         int nowadaysDay = TimestampToDay(TimeManager.GetNowTimeInt());
         ClientNET.Instance.UpdatePlayerRedRequest(HNSingleton<PersonalInfo>.Instance.gameConfig.DaySignList[nowadaysDay - 1].Value1,
-            new ClientNET.RequestDataCallback(CallUpdatePlayerRed));
+            CallUpdatePlayerRed);
 
     }
 

@@ -71,7 +71,7 @@ public class WithDrawRecordWin : MonoBehaviour
                 var des = wMsd.transform.Find("content/des").GetComponent<Text>();
                 des.text = GetTabByState(data[i].status, data[i].money);
                 // Only the last row shows its noData element.
-                wMsd.transform.Find("noData").gameObject.SetActive(i == data.Count - 1 ? true : false);
+                wMsd.transform.Find("noData").gameObject.SetActive(i == data.Count - 1);
             }
         }
     }
@@ -86,13 +86,13 @@ public class WithDrawRecordWin : MonoBehaviour
         switch (state)
         {
             case 0://失败
-                resultTab = $"{(System.Double)(money * 0.01)}元";
+                resultTab = $"{money * 0.01}元";
                 break;
             case 1://申请
                 resultTab = "";
                 break;
             case 2://成功
-                resultTab = $"{(System.Double)(money * 0.01)}元";
+                resultTab = $"{money * 0.01}元";
                 break;
         }
         return resultTab;

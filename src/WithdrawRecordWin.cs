@@ -57,21 +57,21 @@ public class WithDrawRecordWin : MonoBehaviour
         {
             for (int i = 0; i < data.Count; i++)
             {
-                GameObject wMsd = HNSingleton<ResourceLoader>.Instance.Load("UI/SingleMSG", content);
-                wMsd.transform.name = i.ToString();
-                wMsd.transform.localPosition = Vector3.zero;
-                wMsd.transform.localScale = Vector3.one;
+                GameObject row = HNSingleton<ResourceLoader>.Instance.Load("UI/SingleMSG", content);
+                row.transform.name = i.ToString();
+                row.transform.localPosition = Vector3.zero;
+                row.transform.localScale = Vector3.one;
 
-                var time = wMsd.transform.Find("tab/Text").GetComponent<Text>();
+                var time = row.transform.Find("tab/Text").GetComponent<Text>();
                 time.text = data[i].created_at;
 
-                var tipsH = wMsd.transform.Find("content/tips").GetComponent<Text>();
-                tipsH.text = data[i].msg;
+                var tips = row.transform.Find("content/tips").GetComponent<Text>();
+                tips.text = data[i].msg;
 
-                var des = wMsd.transform.Find("content/des").GetComponent<Text>();
+                var des = row.transform.Find("content/des").GetComponent<Text>();
                 des.text = GetTabByState(data[i].status, data[i].money);
                 // Only the last row shows its noData element.
-                wMsd.transform.Find("noData").gameObject.SetActive(i == data.Count - 1);
+                row.transform.Find("noData").gameObject.SetActive(i == data.Count - 1);
             }
         }
     }

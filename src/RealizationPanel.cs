@@ -46,8 +46,8 @@ public class RealizationPanel : MonoBehaviour
     /// <summary> 预制组件上级节点 </summary>
     private Transform WithdrawPartent;
 
-    bool state = true;
-    int index = 0;
+    bool orderPending = true;
+    int pollCount = 0;
 
     /// <summary> 描述 </summary>
     private Text propTxt;
@@ -331,15 +331,15 @@ public class RealizationPanel : MonoBehaviour
     /// <summary> 查询微信提现订单 </summary>
     IEnumerator OrderInquiry()
     {
-        state = true;
-        index = 0;
-        while (index <= 10 && state)
+        orderPending = true;
+        pollCount = 0;
+        while (pollCount <= 10 && orderPending)
         {
-            index = index + 1;
+            pollCount = pollCount + 1;
             ClientNET.Instance.RequestWXOrderInquiry(HNSingleton<PersonalInfo>.Instance.PersonCenterUserInfos.orderID, CallWXOrderInquiryBack);
             yield return new WaitForSeconds(0.3f);
         }
-        if (state)
+        if (orderPending)
         {
             ClientNET.Instance.GetWithdrawalAmountList(CallWithdrawalAmountList);
             UpdateGoldTxt();
@@ -355,7 +355,7 @@ public class RealizationPanel : MonoBehaviour
     /// <summary> 查询订单返回 </summary>
     private void CallWXOrderInquiryBack(RequestCallBackData requestCallBackData)
     {
-        if (!state)
+        if (!orderPending)
         {
             return;
         }
@@ -363,12 +363,12 @@ public class RealizationPanel : MonoBehaviour
         {
             if (HNSingleton<PersonalInfo>.Instance.WXOrdinaryPaymentDatas.payStatus == 3)
             {
-                state = true;
+                orderPending = true;
                 return;
             }
             else
             {
-                state = false;
+                orderPending = false;
             }
             ClientNET.Instance.GetWithdrawalAmountList(CallWithdrawalAmountList);
             if (HNSingleton<PersonalInfo>.Instance.WXOrdinaryPaymentDatas.payStatus == 1)

@@ -106,12 +106,12 @@ public class RealizationPanel : MonoBehaviour
             return;
         }
 
-        List<WithdrawRedListConfigData> userdatas = HNSingleton<PersonalInfo>.Instance.WithdrawRedDatas.config;
+        List<WithdrawRedListConfigData> tierGroups = HNSingleton<PersonalInfo>.Instance.WithdrawRedDatas.config;
         if (isLoad)
         {
-            for (int i = 0; i < userdatas.Count; i++)
+            for (int i = 0; i < tierGroups.Count; i++)
             {
-                withdrawBtns[i].GetData(userdatas[i]);
+                withdrawBtns[i].GetData(tierGroups[i]);
             }
             return;
         }
@@ -128,12 +128,12 @@ public class RealizationPanel : MonoBehaviour
         {
             withdrawBtns = new List<WithdrawBtn>();
         }
-        for (int i = 0; i < userdatas.Count; i++)
+        for (int i = 0; i < tierGroups.Count; i++)
         {
             GameObject go = HNSingleton<ResourceLoader>.Instance.Load("UI/WithdrawBtn", WithdrawPartent);
             WithdrawBtn btn = go.AddComponent<WithdrawBtn>();
             go.transform.localScale = Vector3.one;
-            btn.GetData(userdatas[i]);
+            btn.GetData(tierGroups[i]);
             withdrawBtns.Add(btn);
         }
         Debug.Log("end");
@@ -182,11 +182,11 @@ public class RealizationPanel : MonoBehaviour
 
     private List<WithdrawRedBtnData> GetCurWithdrawRedBtn()
     {
-        List<WithdrawRedListConfigData> userdatas = HNSingleton<PersonalInfo>.Instance.WithdrawRedDatas.config;
+        List<WithdrawRedListConfigData> tierGroups = HNSingleton<PersonalInfo>.Instance.WithdrawRedDatas.config;
 
-        for (int i = 0; i < userdatas.Count; i++)
+        for (int i = 0; i < tierGroups.Count; i++)
         {
-            List<WithdrawRedBtnData> data = userdatas[i].data.FindAll(g => g.status == 1);
+            List<WithdrawRedBtnData> data = tierGroups[i].data.FindAll(g => g.status == 1);
             Debug.Log("data" + data);
             if (data != null && data.Count != 0)
             {
@@ -198,15 +198,15 @@ public class RealizationPanel : MonoBehaviour
 
    public bool GetPrerequisitesIdStatus(int id)
     {
-        List<WithdrawRedListConfigData> userdatas = HNSingleton<PersonalInfo>.Instance.WithdrawRedDatas.config;
+        List<WithdrawRedListConfigData> tierGroups = HNSingleton<PersonalInfo>.Instance.WithdrawRedDatas.config;
 
-        for (int i = 0; i < userdatas.Count; i++)
+        for (int i = 0; i < tierGroups.Count; i++)
         {
-            for (int j=0;j< userdatas[i].data.Count;j++)
+            for (int j=0;j< tierGroups[i].data.Count;j++)
             {
-                if (userdatas[i].data.Find(w => w.id == id) != null)
+                if (tierGroups[i].data.Find(w => w.id == id) != null)
                 {
-                    return userdatas[i].data.Find(w => w.id == id).status==1;
+                    return tierGroups[i].data.Find(w => w.id == id).status==1;
                 }
 
                

@@ -77,11 +77,11 @@ public class OnlineController : MonoBehaviour
 
         }
 
-        if (HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(go => go.isReceive == 0) != null)
+        if (HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(data => data.isReceive == 0) != null)
         {
             // The id is used as a list index. That holds because id is set to the list position
             // when stages are built.
-            onlineIndex = HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(go => go.isReceive == 0).id;
+            onlineIndex = HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(data => data.isReceive == 0).id;
             onlineTime = HNSingleton<PersonalInfo>.Instance.OnlineReceiveList[onlineIndex].OnlineRemainingTime;
             return;
         }

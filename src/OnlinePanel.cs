@@ -129,9 +129,9 @@ public class OnlinePanel : MonoBehaviour
     {
         // Only the first claimable tier (state 1) is paid per click; any further claimable tiers
         // stay for later clicks.
-        if (HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(go => go.isReceive == 1) != null)
+        if (HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(data => data.isReceive == 1) != null)
         {
-            OnlineReceiveData onlineReceiveData = HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(go1 => go1.isReceive == 1);
+            OnlineReceiveData onlineReceiveData = HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(data => data.isReceive == 1);
             //埋点
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("sign_onLineReceive_clickType", onlineReceiveData.id.ToString());
@@ -139,7 +139,7 @@ public class OnlinePanel : MonoBehaviour
 
             // Marks the tier as received (state 2) before the reward panel opens, so the same tier
             // cannot be paid twice.
-            HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(go2 => go2.isReceive == 1).isReceive = 2;
+            HNSingleton<PersonalInfo>.Instance.OnlineReceiveList.Find(data => data.isReceive == 1).isReceive = 2;
             HNSingleton<PersonalInfo>.Instance.rewardType = RewardAdType.Onlinepack;
             // The tier id indexes the config list directly, so ids must be zero-based positions in
             // OnlineRedList. The third value is the base amount plus OnlineAddition, e.g. 100 and

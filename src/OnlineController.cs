@@ -124,9 +124,7 @@ public class OnlineController : MonoBehaviour
         }
         // The bar is split into thirds, and stage 0 always shows 0. For onlineIndex 2, max 600 and
         // onlineTime 300: 1/3/600*300 + 1/3 = 0.5.
-        float temp = 1.0f / 3 / maxTime * (maxTime - onlineTime) + (onlineIndex - 1) * 1.0f / 3;
-
-        return temp;
+        return 1.0f / 3 / maxTime * (maxTime - onlineTime) + (onlineIndex - 1) * 1.0f / 3;
     }
 
     void Update()

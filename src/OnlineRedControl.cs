@@ -11,7 +11,7 @@ public class OnlineRedControl : MonoBehaviour
     int CDPackTime;
     int CDpackCeiling;//次数上线
     bool IsStart;
-    float t;
+    float elapsed;
 
     void Awake()
     {
@@ -68,12 +68,12 @@ public class OnlineRedControl : MonoBehaviour
     {
         if (IsStart == true)
         {
-            t += UnityEngine.Time.deltaTime;
+            elapsed += UnityEngine.Time.deltaTime;
             // Ticks whole seconds. Resetting to 0 drops the leftover fraction, so each tick can
             // take slightly more than one second.
-            if (t > 1)
+            if (elapsed > 1)
             {
-                t = 0;
+                elapsed = 0;
                 CDPackTime--;
                 if(UIManager.Instance != null && UIManager.Instance.CDPackBtnTxt != null)
                 {

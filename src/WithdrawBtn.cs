@@ -20,11 +20,11 @@ public class WithdrawBtn : MonoBehaviour
 
     WithdrawRedListConfigData RedListConfigData;
 
-    public void GetData(WithdrawRedListConfigData d)
+    public void GetData(WithdrawRedListConfigData configData)
     {
         // Find runs first because UpdateData writes to the text fields it assigns.
         Find();
-        RedListConfigData = d;
+        RedListConfigData = configData;
         UpdateData();
         UpdateUIShow();
     }

@@ -30,11 +30,11 @@ public class GameOverPanel_New : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject transform = HNSingleton<ResourceLoader>.Instance.Load("UI/GameOver_New", GameController.instance.UICanvas.transform);
-                transform.transform.localScale = Vector3.one;
-                transform.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-                transform.GetComponent<RectTransform>().offsetMax = Vector2.zero;
-                instance = transform.AddComponent<GameOverPanel_New>();
+                GameObject obj = HNSingleton<ResourceLoader>.Instance.Load("UI/GameOver_New", GameController.instance.UICanvas.transform);
+                obj.transform.localScale = Vector3.one;
+                obj.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+                obj.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+                instance = obj.AddComponent<GameOverPanel_New>();
             }
 
             return instance;
@@ -302,14 +302,13 @@ public class GameOverPanel_New : MonoBehaviour
         {
             popularity = 0;
         }
-        float id = 0;
 
         // DayUserRank is 0-based, so the displayed daily rank adds 1.
         PromptText.text = (HNSingleton<PersonalInfo>.Instance.updateUserDatas.DayUserRank + 1).ToString();
         PointText.text = GamePlay.Instance.GetScore().ToString();
         BestText.text = GamePlay.Instance.BestScore.ToString();
 
-        float count = id;
+        float count = 0;
         // Counts up in 15 equal steps of 0.02 s, about 0.3 s in all. When popularity is 0 the loop
         // never runs and only the final text is shown.
         while (count < popularity * 100)

@@ -135,8 +135,8 @@ public class GamePlay_Dark : GamePlay
         {
             return;
         }
-        RectTransform target2 = Selected < 0 ? null : transform.Find("Grid/Cell_" + Moves[move][1] + "_" + Moves[move][2]).GetComponent<RectTransform>();
-        BeginnersGuideCtl.Instance.Point(transform.Find("Blocks/Block1").GetComponent<RectTransform>(), target2);
+        RectTransform cell = Selected < 0 ? null : transform.Find("Grid/Cell_" + Moves[move][1] + "_" + Moves[move][2]).GetComponent<RectTransform>();
+        BeginnersGuideCtl.Instance.Point(transform.Find("Blocks/Block1").GetComponent<RectTransform>(), cell);
     }
 
     /// <summary>

@@ -67,26 +67,26 @@ public class GreatAnim : MonoBehaviour
         {
             // Old digits are listed before new ones are added, so only they get destroyed. Destroy
             // takes effect at the end of the frame.
-            List<Transform> trans = new List<Transform>();
+            List<Transform> oldDigits = new List<Transform>();
             for(int i = 0; i < MultiRowNumPartent.childCount; i++)
             {
-                trans.Add(MultiRowNumPartent.GetChild(i));
+                oldDigits.Add(MultiRowNumPartent.GetChild(i));
             }
-            Transform trans0 = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
-            trans0.gameObject.name = "Num_1";
-            trans0.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[0]);
+            Transform firstDigit = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
+            firstDigit.gameObject.name = "Num_1";
+            firstDigit.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[0]);
             // The first digit sits at x 33.6 and a second digit at x 102.
-            trans0.localPosition = new Vector3(33.6f, 0, 0);
+            firstDigit.localPosition = new Vector3(33.6f, 0, 0);
             if(str.Length == 2)
             {
-                Transform trans1 = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
-                trans1.gameObject.name = "Num_2";
-                trans1.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[1]);
-                trans1.localPosition = new Vector3(102f, 0, 0);
+                Transform secondDigit = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
+                secondDigit.gameObject.name = "Num_2";
+                secondDigit.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[1]);
+                secondDigit.localPosition = new Vector3(102f, 0, 0);
             }
-            for(int i = 0; i < trans.Count; i++)
+            for(int i = 0; i < oldDigits.Count; i++)
             {
-                Destroy(trans[i].gameObject);
+                Destroy(oldDigits[i].gameObject);
             }
         }else
         {
@@ -95,34 +95,34 @@ public class GreatAnim : MonoBehaviour
             multi_RowTra.gameObject.SetActive(true);
             multi_RowTra.DOScale(Vector3.one, 0.5f);
 
-            List<Transform> trans = new List<Transform>();
+            List<Transform> oldDigits = new List<Transform>();
             for (int i = 0; i < MultiRowNumPartent.childCount; i++)
             {
-                trans.Add(MultiRowNumPartent.GetChild(i));
+                oldDigits.Add(MultiRowNumPartent.GetChild(i));
             }
-            Transform trans0 = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
-            trans0.gameObject.name = "Num_1";
-            trans0.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[0]);
-            trans0.localPosition = new Vector3(33.6f, 0, 0);
+            Transform firstDigit = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
+            firstDigit.gameObject.name = "Num_1";
+            firstDigit.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[0]);
+            firstDigit.localPosition = new Vector3(33.6f, 0, 0);
             if (str.Length == 2)
             {
-                Transform trans1 = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
-                trans1.gameObject.name = "Num_2";
-                trans1.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[1]);
-                trans1.localPosition = new Vector3(102f, 0, 0);
+                Transform secondDigit = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", MultiRowNumPartent).transform;
+                secondDigit.gameObject.name = "Num_2";
+                secondDigit.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/R_" + str[1]);
+                secondDigit.localPosition = new Vector3(102f, 0, 0);
             }
-            for (int i = 0; i < trans.Count; i++)
+            for (int i = 0; i < oldDigits.Count; i++)
             {
-                Destroy(trans[i].gameObject);
+                Destroy(oldDigits[i].gameObject);
             }
         }
         StartMultiTime = true;
         
         isShowMultiRow = true;
     }
-    public void ShowContinuous(int show)
+    public void ShowContinuous(int count)
     {
-        string str = show.ToString();
+        string str = count.ToString();
         CurContinuousTime = showMultiRowNumTime;
         // Existing digit objects are reused. Only the difference in digit count is created or
         // removed.
@@ -146,10 +146,10 @@ public class GreatAnim : MonoBehaviour
             }
             for (int i = ContinuousPartent.childCount; i < str.Length; i++)
             {
-                Transform trans = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", ContinuousPartent).transform;
+                Transform digit = HNSingleton<ResourceLoader>.Instance.Load("UI/Num", ContinuousPartent).transform;
                 // Going from 9 to 10 adds one child, named Num_1.
-                trans.gameObject.name = "Num_"+ (str.Length - i);
-                trans.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/B_" + str[i]);
+                digit.gameObject.name = "Num_"+ (str.Length - i);
+                digit.GetComponent<Image>().sprite = HNSingleton<ResourceLoader>.Instance.LoadSprite("Texture/Combo/B_" + str[i]);
             }
         }else
         {

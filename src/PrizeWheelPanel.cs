@@ -156,14 +156,14 @@ public class PrizeWheelPanel : MonoBehaviour
     private void LoadPrizeWheelUI()
     {
         RotatePartent.eulerAngles = Vector3.zero;
-        float num = 360f / HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Count;
+        float slotAngle = 360f / HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Count;
         for (int i = 0; i < HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Count; i++)
         {
             GameObject child = HNSingleton<ResourceLoader>.Instance.Load("UI/PrizeWheelItem", RotatePartent);
             RectTransform recttransform = child.GetComponent<RectTransform>();
             recttransform.anchoredPosition3D = Vector3.zero;
             recttransform.localScale = Vector3.one;
-            recttransform.eulerAngles = new Vector3(0, 0, -num * i);
+            recttransform.eulerAngles = new Vector3(0, 0, -slotAngle * i);
             SetPrizeWheelItemData(child.transform, HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList[i]);
         }
         promptText.text = "剩余次数:" + UIToolsTip.GetString(ref HNSingleton<PersonalInfo>.Instance.PrizeWheelCount).ToString();
@@ -263,12 +263,12 @@ public class PrizeWheelPanel : MonoBehaviour
         Dictionary<string, object> data = new Dictionary<string, object>();
         data.Add("isWithdrawSuccess", 10 - UIToolsTip.GetString(ref HNSingleton<PersonalInfo>.Instance.PrizeWheelCount));
         BuriedPointCtl.SendTackEvent("draw_view", data);
-        Dictionary<string, object> data1 = new Dictionary<string, object>();
-        data1.Add("isWithdrawSuccess", rewardId);
-        BuriedPointCtl.SendTackEvent("draw_type", data1);
-        StartRotate(SetRotateAngle(rewardId));
+        Dictionary<string, object> typeData = new Dictionary<string, object>();
+        typeData.Add("isWithdrawSuccess", rewardId);
+        BuriedPointCtl.SendTackEvent("draw_type", typeData);
+        StartRotate(GetRotateAngle(rewardId));
     }
-    private float SetRotateAngle(int value)
+    private float GetRotateAngle(int value)
     {
         float offset = 360f / HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Count;
 

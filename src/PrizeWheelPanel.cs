@@ -198,8 +198,8 @@ public class PrizeWheelPanel : MonoBehaviour
         ////随机一个数
         int id = Random.Range(1, 9);
         ////如果该索引没有达到最大上限则奖励
-        if (HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Count > 0 && HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Find((PrizeWheelSaveData data) => { return data.id == id; }) != null && HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Find((PrizeWheelSaveData data) => { return data.id == id; }).CurCount + 1
- == HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Find((PrizeWheelSaveData data) => { return data.id == id; }).MaxCount)
+        if (HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Count > 0 && HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Find(data => data.id == id) != null && HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Find(data => data.id == id).CurCount + 1
+ == HNSingleton<PersonalInfo>.Instance.PrizeWheelSaveDatas.Find(data => data.id == id).MaxCount)
         {
             return GetRewardId();
         }
@@ -272,16 +272,13 @@ public class PrizeWheelPanel : MonoBehaviour
     {
         float offset = 360f / HNSingleton<PersonalInfo>.Instance.gameConfig.PrizeWheelList.Count;
 
-        float angle = -offset * (value - 1);
-        return angle;
+        return -offset * (value - 1);
     }
-    private void StartRotate(float _rotateAngle)
+    private void StartRotate(float endAngle)
     {
-        float _endAngle = _rotateAngle;
-
         float speedTime = 3f;//转盘启动的的速度(秒)
         int circle = 5;
-        RotatePartent.DORotate(new Vector3(0, 0, -(_endAngle + 360 * circle)), speedTime, RotateMode.FastBeyond360);
+        RotatePartent.DORotate(new Vector3(0, 0, -(endAngle + 360 * circle)), speedTime, RotateMode.FastBeyond360);
         Invoke("ReceiveAward", 3.1f);
         Invoke("RotateComplete", 4f);
     }

@@ -47,10 +47,6 @@ public class PrizeWheelPanel : MonoBehaviour
     /// 转盘父级
     /// </summary>
     private Transform RotatePartent;
-    /// <summary>
-    /// 转盘节点
-    /// </summary>
-    private Transform PrizeWheelItem;
 
     /// <summary>
     /// 奖励进度条

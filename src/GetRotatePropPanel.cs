@@ -132,7 +132,6 @@ public class GetRotatePropPanel : MonoBehaviour
     {
         if (requestCallBackData.result)
         {
-            _ = HNSingleton<PersonalInfo>.Instance.ExpressRewardAdDatas;
             ADManager.Instance.ShowRewardVideo(CloseADCallBack, LoadEXErroCallBack);
         }
         else

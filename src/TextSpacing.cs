@@ -29,8 +29,6 @@ public class TextSpacing : BaseMeshEffect
         List<UIVertex> vertexList = new List<UIVertex>();
         vh.GetUIVertexStream(vertexList);
 
-        int indexCount = vh.currentIndexCount;
-
         string[] strList = text.text.Split('\n');
         Line[] lines = new Line[strList.Length];
 

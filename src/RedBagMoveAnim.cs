@@ -12,7 +12,7 @@ public class RedBagMoveAnim : MonoBehaviour
 
 	private List<RedBagItem> RedBagList;
 
-	private int prefabs = 30;
+	private int poolSize = 30;
 
 	private void Awake()
 	{
@@ -26,7 +26,7 @@ public class RedBagMoveAnim : MonoBehaviour
 		if (RedBagList == null)
 		{
 			RedBagList = new List<RedBagItem>();
-			for (int i = 0; i < prefabs; i++)
+			for (int i = 0; i < poolSize; i++)
 			{
 				Transform obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RedBagItem", base.transform).transform;
 				RedBagItem redBagItem = obj.gameObject.AddComponent<RedBagItem>();
@@ -46,13 +46,13 @@ public class RedBagMoveAnim : MonoBehaviour
 	/// </summary>
 	private IEnumerator Move(Vector3 _startPos, Vector3 _targetPos, int count = 10, System.Action action = null)
 	{
-		int num = 0;
-		while (num < count)
+		int index = 0;
+		while (index < count)
 		{
-			RedBagList[num].gameObject.SetActive(value: true);
-			RedBagList[num].Move(_startPos, _targetPos);
+			RedBagList[index].gameObject.SetActive(value: true);
+			RedBagList[index].Move(_startPos, _targetPos);
 			yield return new WaitForSeconds(0.1f);
-			num++;
+			index++;
 		}
 		action?.Invoke();
 	}
@@ -63,7 +63,7 @@ public class RedBagMoveAnim : MonoBehaviour
 		if (RedBagList == null)
 		{
 			RedBagList = new List<RedBagItem>();
-			for (int i = 0; i < prefabs; i++)
+			for (int i = 0; i < poolSize; i++)
 			{
 				Transform obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RedBagItem", base.transform).transform;
 				RedBagItem redBagItem = obj.gameObject.AddComponent<RedBagItem>();

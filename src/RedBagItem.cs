@@ -15,12 +15,12 @@ public class RedBagItem : MonoBehaviour
 
 	public void Move(Vector3 startpos, Vector3 endPos)
 	{
-		base.transform.position = startpos;
+		transform.position = startpos;
 		// Each flight lasts 0.4s. Hiding the icon afterwards frees it for reuse, because the pool
 		// treats inactive icons as free.
-		base.transform.DOMove(endPos, 0.4f).SetEase(Ease.InSine).OnComplete(delegate
+		transform.DOMove(endPos, 0.4f).SetEase(Ease.InSine).OnComplete(delegate
 		{
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		});
 	}
 }

@@ -22,17 +22,17 @@ public class RedBagMoveAnim : MonoBehaviour
 	public void OnMove(Vector3 startPos, Vector3 targetPos, int count, System.Action action = null)
 	{
 		// Becoming the last sibling draws the icons above the other panels.
-		base.transform.SetAsLastSibling();
+		transform.SetAsLastSibling();
 		if (RedBagList == null)
 		{
 			RedBagList = new List<RedBagItem>();
 			for (int i = 0; i < poolSize; i++)
 			{
-				Transform obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RedBagItem", base.transform).transform;
+				Transform obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RedBagItem", transform).transform;
 				RedBagItem redBagItem = obj.gameObject.AddComponent<RedBagItem>();
 				obj.position = startPos;
 				obj.localScale = Vector3.one;
-				redBagItem.gameObject.SetActive(value: false);
+				redBagItem.gameObject.SetActive(false);
 				RedBagList.Add(redBagItem);
 			}
 		}
@@ -49,7 +49,7 @@ public class RedBagMoveAnim : MonoBehaviour
 		int index = 0;
 		while (index < count)
 		{
-			RedBagList[index].gameObject.SetActive(value: true);
+			RedBagList[index].gameObject.SetActive(true);
 			RedBagList[index].Move(_startPos, _targetPos);
 			yield return new WaitForSeconds(0.1f);
 			index++;
@@ -59,17 +59,17 @@ public class RedBagMoveAnim : MonoBehaviour
 
 	public void OnMove(Vector3 startPos, Vector3 targetPos, System.Action action = null)
 	{
-		base.transform.SetAsLastSibling();
+		transform.SetAsLastSibling();
 		if (RedBagList == null)
 		{
 			RedBagList = new List<RedBagItem>();
 			for (int i = 0; i < poolSize; i++)
 			{
-				Transform obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RedBagItem", base.transform).transform;
+				Transform obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RedBagItem", transform).transform;
 				RedBagItem redBagItem = obj.gameObject.AddComponent<RedBagItem>();
 				obj.position = startPos;
 				obj.localScale = Vector3.one;
-				redBagItem.gameObject.SetActive(value: false);
+				redBagItem.gameObject.SetActive(false);
 				RedBagList.Add(redBagItem);
 			}
 		}
@@ -90,7 +90,7 @@ public class RedBagMoveAnim : MonoBehaviour
 				continue;
 			}
 			RedBagList[i].transform.position = _startPos;
-			RedBagList[i].gameObject.SetActive(value: true);
+			RedBagList[i].gameObject.SetActive(true);
 			yield return new WaitForSeconds(0.3f);
 			RedBagList[i].Move(_startPos, _targetPos);
 			yield return new WaitForSeconds(0.3f);

@@ -59,10 +59,10 @@ public class TaskDayItemBtn :MonoBehaviour
         }
     }
 
-    public void Open(int _id)
+    public void Open(int index)
     {
-        // _id is 0-based. Open(0) gives ID 1, labelled "第1天".
-        ID = _id + 1;
+        // index is 0-based. Open(0) gives ID 1, labelled "第1天".
+        ID = index + 1;
         Find();
         // The prefab's Select and Red start hidden; SetSelect and ShowRed show them.
         SetSelect();

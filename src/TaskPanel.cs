@@ -87,19 +87,19 @@ public class TaskPanel : MonoBehaviour {
     {
         if (IsLoadBtn) return;
         IsLoadBtn = true;
-        var taskDayItemBtn = PersonalInfo.Instance.gameConfig.DailyNewPlayerDayTaskList;
+        var dayTaskLists = PersonalInfo.Instance.gameConfig.DailyNewPlayerDayTaskList;
         if (taskDayItemBtns == null)
         {
             taskDayItemBtns = new List<TaskDayItemBtn>();
         }
-        for (int i = 0; i < taskDayItemBtn.Count; i++)
+        for (int i = 0; i < dayTaskLists.Count; i++)
         {
             var obj = ResourceLoader.Instance.Load("UI/DayItemBtn", DayItemTra).transform;
             obj.localScale = Vector3.one;
-            TaskDayItemBtn t = obj.gameObject.AddComponent<TaskDayItemBtn>();
+            TaskDayItemBtn dayBtn = obj.gameObject.AddComponent<TaskDayItemBtn>();
             // LoadTaskTra treats the tab's ID as 1-based when indexing the day list.
-            t.Open(i);
-            taskDayItemBtns.Add(t);
+            dayBtn.Open(i);
+            taskDayItemBtns.Add(dayBtn);
         }
         // Clamped to 7, e.g. login day 9 selects tab 7. A count of 0 indexes -1 and throws. The
         // config needs at least as many days as the tab chosen.
@@ -136,13 +136,13 @@ public class TaskPanel : MonoBehaviour {
                 // every old child. The new rows are added alongside them until then.
                 Destroy(this.TaskTra.GetChild(i).gameObject);
             }
-            var taskC = PersonalInfo.Instance.gameConfig.DailyNewPlayerDayTaskList;
-            for (int i = 0; i < taskC[CurTaskDayItem.ID-1].Count; i++)
+            var dayTaskLists = PersonalInfo.Instance.gameConfig.DailyNewPlayerDayTaskList;
+            for (int i = 0; i < dayTaskLists[CurTaskDayItem.ID-1].Count; i++)
             {
                 var obj = ResourceLoader.Instance.Load("UI/TaskItem", TaskTra).transform;
                 obj.localScale = Vector3.one;
-                TaskItemPanel t = obj.gameObject.AddComponent<TaskItemPanel>();
-                t.Open(taskC[CurTaskDayItem.ID - 1][i]);
+                TaskItemPanel taskItem = obj.gameObject.AddComponent<TaskItemPanel>();
+                taskItem.Open(dayTaskLists[CurTaskDayItem.ID - 1][i]);
             }
         }
     }

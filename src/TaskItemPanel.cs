@@ -33,22 +33,22 @@ public class TaskItemPanel : MonoBehaviour {
     /// <summary>
     /// 每日新手任务面板
     /// </summary>
-    /// <param name="d"></param>
-    public void Open(DailyNewPlayerDayTask d) {
+    /// <param name="task"></param>
+    public void Open(DailyNewPlayerDayTask task) {
         // Stored first because OnClickReceive reads it after the row is built.
-        this.dailyNewPlayerDayTask = d;
+        this.dailyNewPlayerDayTask = task;
         Find();
-        this.UpdateTask(d);
+        this.UpdateTask(task);
     }
 
     /// <summary>
     /// isReceive == 1 means unclaimed; any other value is shown as claimed. Without a save record,
     /// the button and progress text keep their prefab state.
     /// </summary>
-    public void UpdateTask(DailyNewPlayerDayTask d) {
+    public void UpdateTask(DailyNewPlayerDayTask task) {
         this.ReceiveBtn.onClick.RemoveAllListeners();
-        this.TaskTargetTxt.text = d.RewardNote;
-        DailyNewPlayerDayTaskSave dayTaskSave = GetDayTaskSave(d.Day, d.Id);
+        this.TaskTargetTxt.text = task.RewardNote;
+        DailyNewPlayerDayTaskSave dayTaskSave = GetDayTaskSave(task.Day, task.Id);
         Dictionary<string, object> dayDic = new Dictionary<string, object>();
         if (dayTaskSave != null)
         {
@@ -56,19 +56,19 @@ public class TaskItemPanel : MonoBehaviour {
             {
                 // RewardType picks the counter: 1 level, 2 ADCount, 3 the prize wheel count via
                 // UIToolsTip.GetString, 4 RedBagCount.
-                switch (d.RewardType)
+                switch (task.RewardType)
                 {
                     case 1:
-                        // The claim check uses the config target d.TaskTarget, while the progress
+                        // The claim check uses the config target task.TaskTarget, while the progress
                         // text uses the saved dayTaskSave.TaskTarget. The two must agree, or the
                         // button and the text can disagree.
-                        if (d.TaskTarget <= PersonalInfo.Instance.Level)
+                        if (task.TaskTarget <= PersonalInfo.Instance.Level)
                         {
                             this.ReceiveBtn.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text = "领取";
                             this.ReceiveBtn.onClick.AddListener(OnClickReceive);
                             // Only a claimable task tags the event, as "day_id", e.g. "3_2" for
                             // day 3, task 2.
-                            dayDic.Add("noviceWelfare_task", $"{d.Day}_{d.Id}");
+                            dayDic.Add("noviceWelfare_task", $"{task.Day}_{task.Id}");
                             this.ReceiveBtn.GetComponent<UnityEngine.UI.Image>().sprite = ResourceLoader.Instance.LoadSprite("Texture/Task/ReceiveBtn");
                         }
                         else
@@ -79,11 +79,11 @@ public class TaskItemPanel : MonoBehaviour {
                         }
                         break;
                     case 2:
-                        if (d.TaskTarget <= PersonalInfo.Instance.ADCount)
+                        if (task.TaskTarget <= PersonalInfo.Instance.ADCount)
                         {
                             this.ReceiveBtn.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text = "领取";
                             this.ReceiveBtn.onClick.AddListener(OnClickReceive);
-                            dayDic.Add("noviceWelfare_task", $"{d.Day}_{d.Id}");
+                            dayDic.Add("noviceWelfare_task", $"{task.Day}_{task.Id}");
                             this.ReceiveBtn.GetComponent<UnityEngine.UI.Image>().sprite = ResourceLoader.Instance.LoadSprite("Texture/Task/ReceiveBtn");
                         }
                         else
@@ -94,11 +94,11 @@ public class TaskItemPanel : MonoBehaviour {
                         }
                         break;
                     case 3:
-                        if (d.TaskTarget <= UIToolsTip.GetString(ref PersonalInfo.Instance.LuckPrizeWheelCount))
+                        if (task.TaskTarget <= UIToolsTip.GetString(ref PersonalInfo.Instance.LuckPrizeWheelCount))
                         {
                             this.ReceiveBtn.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text = "领取";
                             this.ReceiveBtn.onClick.AddListener(OnClickReceive);
-                            dayDic.Add("noviceWelfare_task", $"{d.Day}_{d.Id}");
+                            dayDic.Add("noviceWelfare_task", $"{task.Day}_{task.Id}");
                             this.ReceiveBtn.GetComponent<UnityEngine.UI.Image>().sprite = ResourceLoader.Instance.LoadSprite("Texture/Task/ReceiveBtn");
                         }
                         else
@@ -109,11 +109,11 @@ public class TaskItemPanel : MonoBehaviour {
                         }
                         break;
                     case 4:
-                        if (d.TaskTarget <= PersonalInfo.Instance.RedBagCount)
+                        if (task.TaskTarget <= PersonalInfo.Instance.RedBagCount)
                         {
                             this.ReceiveBtn.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text = "领取";
                             this.ReceiveBtn.onClick.AddListener(OnClickReceive);
-                            dayDic.Add("noviceWelfare_task", $"{d.Day}_{d.Id}");
+                            dayDic.Add("noviceWelfare_task", $"{task.Day}_{task.Id}");
                             this.ReceiveBtn.GetComponent<UnityEngine.UI.Image>().sprite = ResourceLoader.Instance.LoadSprite("Texture/Task/ReceiveBtn");
                         }
                         else
@@ -139,7 +139,7 @@ public class TaskItemPanel : MonoBehaviour {
             // For RewardType 1 a met target is green; the other types show plain text when met.
             // All types show red when not met, e.g. level 5 of 10 gives
             // "(<color=red>5</color>/10)".
-            switch (d.RewardType)
+            switch (task.RewardType)
             {
                 case 1:
                     if (PersonalInfo.Instance.Level >= dayTaskSave.TaskTarget)

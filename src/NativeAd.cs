@@ -19,7 +19,6 @@ public static class NativeAd
     private static AnyThinkAds.Api.ATNativeAdView anyThinkNativeAdView;
     public static bool IsLoad=false;
 
-    private static int index = 0;
     /// <summary>
     /// 当前原生广告加载状态
     /// </summary>
@@ -37,8 +36,6 @@ public static class NativeAd
     /// </summary>
     public static void LoadNative()
     {
-        index++;
-        
         if(IsRead()||IsLoad)
         {
             return;
@@ -103,10 +100,6 @@ public static class NativeAd
         ATNativeConfig nativeConfig = new ATNativeConfig();
         string textColor = "#ffffff";
         string subTextColor = "#000000";
-
-        int height = Screen.height;
-
-        int unit = UIToolsTip.Instance.getPixel2Screen(600);
 
         nativeConfig.parentProperty = new ATNativeItemProperty(0, (int)(Screen.height * 0.68f), Screen.width, (int)(Screen.height * 0.32f), textColor, subTextColor, 17);
 

@@ -15,9 +15,9 @@ internal class ATNativeCallbackListener : ATNativeAdListener
     /// Replaces the stored handlers rather than adding to them; only the latest pair is used for
     /// close, auto-show and load failure.
     /// </summary>
-    public void AddEvent(Action _event, Action erroEvent)
+    public void AddEvent(Action closeEvent, Action erroEvent)
     {
-        closeNativeEvent = _event;
+        closeNativeEvent = closeEvent;
         loadNativeErroEvent = erroEvent;
     }
 

@@ -68,7 +68,7 @@ public static class NativeAd
     /// <summary>
     /// 展示原生广告大图
     /// </summary>
-    public static void ShowNativeVedio(System.Action _event, System.Action erroEvent)
+    public static void ShowNativeVedio(System.Action closeEvent, System.Action erroEvent)
     {
         Debug.Log("显示原生广告" + IsRead());
         if (!IsRead())
@@ -80,7 +80,7 @@ public static class NativeAd
         isShow = true;
         // In the editor an ad counts as ready before any LoadNative has set the listener.
         if (callbackListener == null) ATNativeAd.Instance.setListener(callbackListener = new ATNativeCallbackListener());
-        callbackListener.AddEvent(_event, erroEvent);
+        callbackListener.AddEvent(closeEvent, erroEvent);
         Debug.Log("显示信息流");
         if (anyThinkNativeAdView == null)
         {

@@ -46,13 +46,13 @@ public static class RewardAd
         tps_map.Add("rv", "1");
         ATRewardedVideo.Instance.loadVideoAd(mPlacementId_rewardvideo_all, tps_map);
     }
-    public static void ShowRewardVideo(Action _event, Action erroEvent)
+    public static void ShowRewardVideo(Action closeEvent, Action erroEvent)
     {
         // Before the first load there is no listener, so neither handler is ever called.
         if (callbackListener == null)
             return;
         // Handlers are stored before the readiness check so a deferred show can use them.
-        callbackListener.AddEvent(_event, erroEvent);
+        callbackListener.AddEvent(closeEvent, erroEvent);
         if (!IsRead())
         {
             // onRewardedVideoAdLoaded sees this flag and calls back here once the ad is ready.
@@ -71,9 +71,9 @@ internal class ATRewardVideoCallbackListener : ATRewardedVideoListener
     private event Action loadRewardErroEvent;
 
 
-    public void AddEvent(Action _event, Action erroEvent)
+    public void AddEvent(Action closeEvent, Action erroEvent)
     {
-        closeRewardADEvent = _event;
+        closeRewardADEvent = closeEvent;
         loadRewardErroEvent = erroEvent;
     }
 

@@ -91,7 +91,7 @@ internal class ATNativeCallbackListener : ATNativeAdListener
             BuriedPointCtl.SendTackEvent("ad_native_clicked");
             Debug.Log("Developer onAdImpressed------:" + placementId);
             Dictionary<string, object> dics = new Dictionary<string, object>();
-            BuriedPointCtl.SendTackEvent(string.Format("native_{0}_C", (HNSingleton<PersonalInfo>.Instance.CurPanelType)), dics);
+            BuriedPointCtl.SendTackEvent(string.Format("native_{0}_C", HNSingleton<PersonalInfo>.Instance.CurPanelType), dics);
         });
         
     }

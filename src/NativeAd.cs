@@ -16,7 +16,7 @@ public static class NativeAd
 
     public static bool isShow = false;
     private static ATNativeCallbackListener callbackListener;
-    private static AnyThinkAds.Api.ATNativeAdView anyThinkNativeAdView;
+    private static ATNativeAdView anyThinkNativeAdView;
     public static bool IsLoad=false;
 
     /// <summary>
@@ -76,7 +76,7 @@ public static class NativeAd
             isAutoShow = false;
             LoadNative();
             return;
-        };
+        }
         isShow = true;
         // In the editor an ad counts as ready before any LoadNative has set the listener.
         if (callbackListener == null) ATNativeAd.Instance.setListener(callbackListener = new ATNativeCallbackListener());

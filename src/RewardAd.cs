@@ -103,7 +103,7 @@ internal class ATRewardVideoCallbackListener : ATRewardedVideoListener
         Loom.Instance().MainFunction(() =>
         {
             Dictionary<string, object> param = new Dictionary<string, object>();
-            BuriedPointCtl.SendTackEvent(string.Format("reward_{0}_S", (HNSingleton<PersonalInfo>.Instance.rewardType)), param);
+            BuriedPointCtl.SendTackEvent(string.Format("reward_{0}_S", HNSingleton<PersonalInfo>.Instance.rewardType), param);
             // Counts play starts, not finished views.
             HNSingleton<PersonalInfo>.Instance.ShowRewardCount++;
         });
@@ -159,7 +159,7 @@ internal class ATRewardVideoCallbackListener : ATRewardedVideoListener
             BuriedPointCtl.SendTackEvent("ad_reward_clicked");
             Dictionary<string, object> param = new Dictionary<string, object>();
 
-            BuriedPointCtl.SendTackEvent(string.Format("reward_{0}_C", (HNSingleton<PersonalInfo>.Instance.rewardType)), param);
+            BuriedPointCtl.SendTackEvent(string.Format("reward_{0}_C", HNSingleton<PersonalInfo>.Instance.rewardType), param);
         });
         
     }

@@ -648,13 +648,13 @@ public class ClientNET : MonoBehaviour
     /// </summary>
     public void UpdatePlayerRedRequest(int red, RequestDataCallback requestDataCallback)
     {
-        StartCoroutine(CallpdatePlayerRedBack(red, requestDataCallback));
+        StartCoroutine(CallUpdatePlayerRedBack(red, requestDataCallback));
     }
-    IEnumerator CallpdatePlayerRedBack(int red, RequestDataCallback requestDataCallback)
+    IEnumerator CallUpdatePlayerRedBack(int red, RequestDataCallback requestDataCallback)
     {
         if (string.IsNullOrEmpty(token))
         {
-            Debug.LogError("CallpdatePlayerRedBack token is null");
+            Debug.LogError("CallUpdatePlayerRedBack token is null");
             UIToolsTip.Instance.OpenDialog(DialogType.OK, "token IS Null!!!");
             yield break;
         }
@@ -687,7 +687,7 @@ public class ClientNET : MonoBehaviour
         else
         {
             string resStr = www.downloadHandler.text;
-            UnityEngine.Debug.Log("CallpdatePlayerRedBack:" + resStr);
+            UnityEngine.Debug.Log("CallUpdatePlayerRedBack:" + resStr);
             Dictionary<string, object> resData = deserializeToDictionary(resStr);
             string status = resData["status"].ToString();
             if (status.ToLower() == "false")
@@ -716,13 +716,13 @@ public class ClientNET : MonoBehaviour
     {
 
 
-        StartCoroutine(CallPostWithDaw(cash_id, amount, requestDataCallback));
+        StartCoroutine(CallPostWithdraw(cash_id, amount, requestDataCallback));
     }
-    IEnumerator CallPostWithDaw(int cash_id, int amount, RequestDataCallback requestDataCallback)
+    IEnumerator CallPostWithdraw(int cash_id, int amount, RequestDataCallback requestDataCallback)
     {
         if (string.IsNullOrEmpty(token))
         {
-            Debug.LogError("CallPostWithDaw token is null");
+            Debug.LogError("CallPostWithdraw token is null");
             UIToolsTip.Instance.OpenDialog(DialogType.OK, "token IS Null!!!");
             yield break;
         }
@@ -778,14 +778,14 @@ public class ClientNET : MonoBehaviour
     /// </summary>
     public void RequestWithDrawRecord(RequestDataCallback requestDataCallback)
     {
-        StartCoroutine(CallPostGetRecorrd(requestDataCallback));
+        StartCoroutine(CallPostGetRecord(requestDataCallback));
 
     }
-    IEnumerator CallPostGetRecorrd(RequestDataCallback requestDataCallback)
+    IEnumerator CallPostGetRecord(RequestDataCallback requestDataCallback)
     {
         if (string.IsNullOrEmpty(token))
         {
-            Debug.LogError("CallPostGetRecorrd token is null");
+            Debug.LogError("CallPostGetRecord token is null");
             UIToolsTip.Instance.OpenDialog(DialogType.OK, "token IS Null!!!");
             yield break;
         }
@@ -1293,28 +1293,28 @@ public class ClientNET : MonoBehaviour
             }
             if (data.ContainsKey("DailyNewPlayerTask"))
             {
-                List<List<DailyNewPlayerDayTask>> dailyNewPlayerTasks = JsonConvert.DeserializeObject<List<List<DailyNewPlayerDayTask>>>(JosnToList(JsonConvert.SerializeObject(data["DailyNewPlayerTask"])));
+                List<List<DailyNewPlayerDayTask>> dailyNewPlayerTasks = JsonConvert.DeserializeObject<List<List<DailyNewPlayerDayTask>>>(JsonToList(JsonConvert.SerializeObject(data["DailyNewPlayerTask"])));
                 HNSingleton<PersonalInfo>.Instance.AddDailyNewPlayerTask(dailyNewPlayerTasks);
             }
 
             if (data.ContainsKey("DaySign"))
             {
-                List<DaySignData> daySignDatas = JsonMapper.ToObject<List<DaySignData>>(JosnToList(JsonConvert.SerializeObject(data["DaySign"])));
+                List<DaySignData> daySignDatas = JsonMapper.ToObject<List<DaySignData>>(JsonToList(JsonConvert.SerializeObject(data["DaySign"])));
                 HNSingleton<PersonalInfo>.Instance.AddDaySignData(daySignDatas);
             }
             if (data.ContainsKey("OnlineRed"))
             {
-                List<OnlineRedData> onlineRedDatas = JsonMapper.ToObject<List<OnlineRedData>>(JosnToList(JsonConvert.SerializeObject(data["OnlineRed"])));
+                List<OnlineRedData> onlineRedDatas = JsonMapper.ToObject<List<OnlineRedData>>(JsonToList(JsonConvert.SerializeObject(data["OnlineRed"])));
                 HNSingleton<PersonalInfo>.Instance.AddOnlineRedData(onlineRedDatas);
             }
             if (data.ContainsKey("FamilyGet"))
             {
-                List<FamilyGetData> familyGetDatas = JsonMapper.ToObject<List<FamilyGetData>>(JosnToList(JsonConvert.SerializeObject(data["FamilyGet"])));
+                List<FamilyGetData> familyGetDatas = JsonMapper.ToObject<List<FamilyGetData>>(JsonToList(JsonConvert.SerializeObject(data["FamilyGet"])));
                 HNSingleton<PersonalInfo>.Instance.AddFamilyGetData(familyGetDatas);
             }
             if (data.ContainsKey("GamesDifficult"))
             {
-                List<List<int>> gamesDifficultDatas = JsonConvert.DeserializeObject<List<List<int>>>(JosnToList(JsonConvert.SerializeObject(data["GamesDifficult"])));
+                List<List<int>> gamesDifficultDatas = JsonConvert.DeserializeObject<List<List<int>>>(JsonToList(JsonConvert.SerializeObject(data["GamesDifficult"])));
                 HNSingleton<PersonalInfo>.Instance.AddGamesDifficultData(gamesDifficultDatas);
             }
             if (data.ContainsKey("DifficultPoint"))
@@ -2898,7 +2898,7 @@ public class ClientNET : MonoBehaviour
 
         return result;
     }
-    private static string JosnToList(string json)
+    private static string JsonToList(string json)
     {
         Dictionary<string, object> values = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
         List<object> list = new List<object>();

@@ -186,7 +186,7 @@ public class GameOverPanel_New : MonoBehaviour
         if (code != null && appid != null && code.Length > 0 && appid.Length > 0)
         {
             Debug.Log("11111");
-            ClientNET.Instance.AnonymousLoginWXLoginRequest(code, appid, CallLogninBack);
+            ClientNET.Instance.AnonymousLoginWXLoginRequest(code, appid, CallLoginBack);
         }
         else
         {
@@ -199,7 +199,7 @@ public class GameOverPanel_New : MonoBehaviour
     /// On success, new users finish the guide in place. Existing accounts reload LoginScene so the
     /// bound account's data is used.
     /// </summary>
-    private void CallLogninBack(RequestCallBackData request)
+    private void CallLoginBack(RequestCallBackData request)
     {
         if (request.result)
         {

@@ -537,14 +537,14 @@ public class UIToolsTip : MonoBehaviour
         if (code != null && appid != null && code.Length > 0 && appid.Length > 0)
         {
             Debug.Log("11111");
-            ClientNET.Instance.AnonymousLoginWXLoginRequest(code, appid, CallLogninBack);
+            ClientNET.Instance.AnonymousLoginWXLoginRequest(code, appid, CallLoginBack);
         }
         else
         {
             UIToolsTip.Instance.OpenDialog(DialogType.AutoClose, "拉取微信授权失败，请稍后再试！", null);
         }
     }
-    private void CallLogninBack(RequestCallBackData request)
+    private void CallLoginBack(RequestCallBackData request)
     {
         if (request.result == true)
         {

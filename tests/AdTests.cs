@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityPlayer;
 using Xunit;
 
-// Issue 15: ads through the AnyThink stand-in, ad revenue reports and the analytics events, read from the log.
+// Ads through the AnyThink stand-in, ad revenue reports and the analytics events, read from the log.
 public class AdTests : IDisposable
 {
     readonly TextWriter console = Console.Out;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Issue 14: the first-login guide (BeginnersGuideCtl, GamePlay_Dark, Guide_7/8, GameOverPanel_New's bind) and test.cs's highlight.
+// The first-login guide (BeginnersGuideCtl, GamePlay_Dark, Guide_7/8, GameOverPanel_New's bind) and test.cs's highlight.
 public class GuideTests
 {
     static PersonalInfo Info => HNSingleton<PersonalInfo>.Instance;

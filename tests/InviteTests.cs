@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 12: invites, from InviteBtn on the menu.
+// Invites, from InviteBtn on the menu.
 public class InviteTests
 {
     static Transform Row(Transform content, int i) => content.GetChild(i);

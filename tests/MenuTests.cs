@@ -39,7 +39,7 @@ static class ServerSide
     public static bool Dot(this Player p, string button) => p.Find(button).transform.GetChild(0).gameObject.activeSelf;
 }
 
-// Issue 5: the main menu.
+// The main menu.
 public class MenuTests
 {
     static PersonalInfo Info => HNSingleton<PersonalInfo>.Instance;

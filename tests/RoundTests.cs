@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Issue 13: a round (GamePlay): placing and clearing, the props, the revives, the settlement (GameOverPanel_New).
+// A round (GamePlay): placing and clearing, the props, the revives, the settlement (GameOverPanel_New).
 public class RoundTests
 {
     static PersonalInfo Info => HNSingleton<PersonalInfo>.Instance;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Issue 7: the daily sign-in (SignPanel) and the online-time red packs (OnlinePanel, OnlineController)
+// The daily sign-in (SignPanel) and the online-time red packs (OnlinePanel, OnlineController)
 // on the UI/SinginPanel screen.
 public class SignTests
 {

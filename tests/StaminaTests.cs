@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Issue 6: stamina (HealthController, the + button and GetHealthPanel) and the timed red pack (OnlineRedControl, RedPackOkPanel).
+// Stamina (HealthController, the + button and GetHealthPanel) and the timed red pack (OnlineRedControl, RedPackOkPanel).
 public class StaminaTests
 {
     static PersonalInfo Info => HNSingleton<PersonalInfo>.Instance;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Issue 4: the login paths, the reused token and the return to the login screen on a 401.
+// The login paths, the reused token and the return to the login screen on a 401.
 public class StartTests
 {
     [Fact]

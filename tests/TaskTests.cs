@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Issue 9: the novice tasks (TaskPanel, TaskDayItemBtn, TaskItemPanel).
+// The novice tasks (TaskPanel, TaskDayItemBtn, TaskItemPanel).
 public class TaskTests
 {
     static PersonalInfo Info => HNSingleton<PersonalInfo>.Instance;

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Issue 8: the prize wheel (PrizeWheelPanel), its prizes, shards and props, the rules and the delivery address.
+// The prize wheel (PrizeWheelPanel), its prizes, shards and props, the rules and the delivery address.
 public class WheelTests
 {
     static PersonalInfo Info => HNSingleton<PersonalInfo>.Instance;

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using UnityPlayer;
 using Xunit;
 
-// Issue 10: the withdraw screen (RealizationPanel, WithdrawBtn), WeChat binding, orders and WithDrawRecordWin.
+// The withdraw screen (RealizationPanel, WithdrawBtn), WeChat binding, orders and WithDrawRecordWin.
 public class WithdrawTests
 {
     const string List = "WithdrawRedPanel/Bg/Content/Scroll View/Viewport/Content";

@@ -46,13 +46,13 @@ public class RecruitItem : MonoBehaviour
 		if (!isFind)
 		{
 			isFind = true;
-			ClaimTxt = base.transform.Find("ClaimTxt").GetComponent<Text>();
-			PropCountTxt = base.transform.Find("RewardTxt/PropIcon/PropCountTxt").GetComponent<Text>();
-			PropIcon = base.transform.Find("RewardTxt/PropIcon").GetComponent<Image>();
-			RedTxt = base.transform.Find("RewardTxt/RedIcon/RedTxt").GetComponent<Text>();
-			ReceiveBtn = base.transform.Find("ReceiveBtn").GetComponent<Button>();
-			RecruitBtn = base.transform.Find("RecruitBtn").GetComponent<Button>();
-			HeadIcon = base.transform.Find("HeadMask/HeadIcon").GetComponent<Image>();
+			ClaimTxt = transform.Find("ClaimTxt").GetComponent<Text>();
+			PropCountTxt = transform.Find("RewardTxt/PropIcon/PropCountTxt").GetComponent<Text>();
+			PropIcon = transform.Find("RewardTxt/PropIcon").GetComponent<Image>();
+			RedTxt = transform.Find("RewardTxt/RedIcon/RedTxt").GetComponent<Text>();
+			ReceiveBtn = transform.Find("ReceiveBtn").GetComponent<Button>();
+			RecruitBtn = transform.Find("RecruitBtn").GetComponent<Button>();
+			HeadIcon = transform.Find("HeadMask/HeadIcon").GetComponent<Image>();
 			StartCoroutine(UIToolsTip.Instance.GetImage(HNSingleton<PersonalInfo>.Instance.Avatar, HeadIcon));
 		}
 	}

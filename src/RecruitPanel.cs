@@ -41,7 +41,7 @@ public class RecruitPanel : MonoBehaviour
 	{
 		// IsMainPanel stays false while this panel is open, and Close sets it back to true.
 		HNSingleton<PersonalInfo>.Instance.IsMainPanel = false;
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		Find();
 		Load();
 	}
@@ -51,10 +51,10 @@ public class RecruitPanel : MonoBehaviour
 		if (!isFind)
 		{
 			isFind = true;
-			CloseBtn = base.transform.Find("Bg/CloseBtn").GetComponent<Button>();
+			CloseBtn = transform.Find("Bg/CloseBtn").GetComponent<Button>();
 			CloseBtn.onClick.AddListener(Close);
-			RecruitTra = base.transform.Find("Bg/Bottom/Viewport/Content");
-			RecruitBtn = base.transform.Find("Bg/Top/RecruitBtn").GetComponent<Button>();
+			RecruitTra = transform.Find("Bg/Bottom/Viewport/Content");
+			RecruitBtn = transform.Find("Bg/Top/RecruitBtn").GetComponent<Button>();
 			RecruitBtn.onClick.AddListener(OnClickRecruitBtn);
 		}
 	}
@@ -117,6 +117,6 @@ public class RecruitPanel : MonoBehaviour
 	private void Close()
 	{
 		HNSingleton<PersonalInfo>.Instance.IsMainPanel = true;
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 }

@@ -50,11 +50,11 @@ public class RedPackOkPanel : MonoBehaviour
 
 	private void Init()
 	{
-		txt_Title = base.transform.Find("Bg/RedEnvelopeVessel/txt_Title").GetComponent<Text>();
-		txt_RedEnvelope = base.transform.Find("Bg/RedEnvelopeVessel/RedEnvelopeImg/Text").GetComponent<Text>();
-		btn_DoubleReceive = base.transform.Find("Bg/RedEnvelopeVessel/btn_DoubleReceive").GetComponent<Button>();
-		txt_DoubleReceive = base.transform.Find("Bg/RedEnvelopeVessel/btn_DoubleReceive/Text").GetComponent<Text>();
-		btn_Receive = base.transform.Find("Bg/RedEnvelopeVessel/btn_Receive").GetComponent<Button>();
+		txt_Title = transform.Find("Bg/RedEnvelopeVessel/txt_Title").GetComponent<Text>();
+		txt_RedEnvelope = transform.Find("Bg/RedEnvelopeVessel/RedEnvelopeImg/Text").GetComponent<Text>();
+		btn_DoubleReceive = transform.Find("Bg/RedEnvelopeVessel/btn_DoubleReceive").GetComponent<Button>();
+		txt_DoubleReceive = transform.Find("Bg/RedEnvelopeVessel/btn_DoubleReceive/Text").GetComponent<Text>();
+		btn_Receive = transform.Find("Bg/RedEnvelopeVessel/btn_Receive").GetComponent<Button>();
 	}
 
 	/// <summary>
@@ -101,8 +101,8 @@ public class RedPackOkPanel : MonoBehaviour
 	public void SetInfo(string titleStr, int redEnvelopeNum, System.Action _redEnvelopeCallback, System.Action _doubleReceiveCallback)
 	{
 		UIToolsTip.Instance.ShowIntersitialAndNative(PanelType.MainOnlinePack);
-		base.transform.SetAsLastSibling();
-		base.gameObject.SetActive(true);
+		transform.SetAsLastSibling();
+		gameObject.SetActive(true);
 		txt_Title.text = titleStr;
 		txt_RedEnvelope.text = redEnvelopeNum.ToString();
 		// The doubled button text shows redEnvelopeNum as passed in.
@@ -184,7 +184,7 @@ public class RedPackOkPanel : MonoBehaviour
 			LastOnClickTime = TimeManager.GetNowTimeInt();
 			redEnvelopeCallback?.Invoke();
 			ADManager.Instance.CleanNativeView();
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 
@@ -208,7 +208,7 @@ public class RedPackOkPanel : MonoBehaviour
 			RedBagMoveAnim.Instance.OnMove(btn_DoubleReceive.transform.position, UIManager.Instance.GoldImg.position, 10);
 			UIManager.Instance.UpdateBagRedText();
 			ADManager.Instance.CleanNativeView();
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 		else
 		{

@@ -27,11 +27,11 @@ public class RecruitPanel : MonoBehaviour
 			// Zeroing both offsets stretches the loaded panel to fill its parent.
 			if (instance == null)
 			{
-				GameObject gameObject = HNSingleton<ResourceLoader>.Instance.Load("UI/RecruitPanel", GameController.instance.UICanvas.transform);
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-				gameObject.GetComponent<RectTransform>().offsetMax = Vector2.zero;
-				instance = gameObject.AddComponent<RecruitPanel>();
+				GameObject obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RecruitPanel", GameController.instance.UICanvas.transform);
+				obj.transform.localScale = Vector3.one;
+				obj.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+				obj.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+				instance = obj.AddComponent<RecruitPanel>();
 			}
 			return instance;
 		}

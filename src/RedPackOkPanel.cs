@@ -38,11 +38,11 @@ public class RedPackOkPanel : MonoBehaviour
 		{
 			if (instance == null)
 			{
-				GameObject gameObject = HNSingleton<ResourceLoader>.Instance.Load("UI/RedPackOkPanel", GameController.instance.UICanvas.transform);
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-				gameObject.GetComponent<RectTransform>().offsetMax = Vector2.zero;
-				instance = gameObject.AddComponent<RedPackOkPanel>();
+				GameObject obj = HNSingleton<ResourceLoader>.Instance.Load("UI/RedPackOkPanel", GameController.instance.UICanvas.transform);
+				obj.transform.localScale = Vector3.one;
+				obj.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+				obj.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+				instance = obj.AddComponent<RedPackOkPanel>();
 			}
 			return instance;
 		}
